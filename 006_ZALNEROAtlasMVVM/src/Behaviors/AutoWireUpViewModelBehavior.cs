@@ -1,0 +1,81 @@
+using System;
+using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Threading;
+using Microsoft.Xaml.Behaviors;
+
+namespace ZALNERO.Atlas.MVVM.Behaviors {
+  /// <summary>
+  /// A behavior designed to set the DataContext of a View as well as wire-up common events
+  /// for the closing, maximizing, and minimizing events of a view.
+  /// </summary>
+  public class AutoWireUpViewModelBehavior : Behavior<UIElement> {
+    #region Protected - Overriders
+    /// <summary>
+    /// Lazy by default, so wiring waits until the application is idle.
+    /// </summary>
+    protected virtual bool IsLazy => true;
+    protected override void OnAttached() {
+      base.OnAttached();
+      // Skipped when there is no running application, such as in a designer.
+      if (Application.Current is null) {
+        return;
+      }
+      //Due to a chicken and egg scenario, assigning the DataContext during DesignTime was causing issues with the call back towards the end with the state there not normally existing during DesignTime. So moving this to the execution of DoWireUp
+      if (IsLazy) {
+        // A zero-interval timer at ApplicationIdle priority runs DoWireUp once, after loading work
+        // settles; the tick handler stops it.
+        DispatcherTimer _dtimer = new DispatcherTimer(TimeSpan.Zero, DispatcherPriority.ApplicationIdle, OnDispatcherTimerTick, Application.Current.Dispatcher);
+      } else {
+        DoWireUp();
+      }
+    }
+    #endregion
+    private void OnDispatcherTimerTick(object dispatcherTimer, EventArgs eventArgs) {
+      if (!(dispatcherTimer is DispatcherTimer _dtimer)) {
+        return;
+      }
+      _dtimer.Stop();
+      DoWireUp();
+    }
+    private void DoWireUp() {
+      if (!(AssociatedObject is FrameworkElement view)) {
+        return;
+      }
+      string name = view.GetType().Name;
+      // Naming rule: a view called FooView resolves the view model registered as FooViewModel.
+      string viewModelType = $"{name}Model";
+      object viewModel = IoCBuilder.GetInstance(viewModelType);
+      view.DataContext = viewModel;
+      DialogService.AddMapping(viewModel, view);
+      // Removes the mapping on unload so the dialog map does not keep closed views.
+      view.Unloaded += (s, a) => {
+        DialogService.RemoveMapping(viewModel);
+      };
+      Window aView = view as Window;
+      if (aView is null) {
+        return;
+      }
+      if (aView.DataContext is ICloseable) {
+        (aView.DataContext as ICloseable).RequestClose += delegate (object o, bool? e) {
+          // DialogResult may only be set on a window shown modally, so it is guarded here.
+          if (ComponentDispatcher.IsThreadModal) {
+            aView.DialogResult = e;
+          }
+          aView.Close();
+        };
+      }
+      if (view.DataContext is IMinimizable) {
+        (view.DataContext as IMinimizable).RequestMinimize += delegate (object o, EventArgs e) {
+          aView.WindowState = WindowState.Minimized;
+        };
+      }
+      if (view.DataContext is IMaximizable) {
+        (view.DataContext as IMaximizable).RequestMaximize += delegate (object o, EventArgs e) {
+          // Toggles between maximised and normal on each request.
+          aView.WindowState = aView.WindowState != WindowState.Maximized ? WindowState.Maximized : WindowState.Normal;
+        };
+      }
+    }
+  }
+}

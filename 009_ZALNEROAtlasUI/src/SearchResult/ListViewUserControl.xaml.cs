@@ -1,0 +1,61 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ZALNERO.Atlas.UI.SearchResult
+{
+    /// <summary>
+    /// Interaction logic for ListViewUserControl.xaml
+    /// </summary>
+
+    public partial class ListViewUserControl : UserControl
+    {
+        /// <summary>
+        /// Typed as object, so any view model can be bound. Defaults to null.
+        /// </summary>
+        public static readonly DependencyProperty ViewModelProperty =
+            DependencyProperty.Register("ViewModel", typeof(object), typeof(ListViewUserControl),
+                new PropertyMetadata(null));
+
+        public object ViewModel
+        {
+            get => GetValue(ViewModelProperty);
+            set => SetValue(ViewModelProperty, value);
+        }
+
+        /// <summary>
+        /// Defaults to 0 until a width is bound or set.
+        /// </summary>
+        public static readonly DependencyProperty ListViewWidthProperty =
+            DependencyProperty.Register("ListViewWidth", typeof(double), typeof(ListViewUserControl),
+                new PropertyMetadata(0d));
+
+        public double ListViewWidth
+        {
+            get => (double)GetValue(ListViewWidthProperty);
+            set => SetValue(ListViewWidthProperty, value);
+        }
+
+
+        /// <summary>
+        /// Defaults to Single, so only one row can be selected unless this is changed.
+        /// </summary>
+        public static readonly DependencyProperty ListSelectionModeProperty =
+    DependencyProperty.Register("ListSelectionMode", typeof(SelectionMode), typeof(ListViewUserControl),
+        new PropertyMetadata(SelectionMode.Single));
+
+
+        public SelectionMode ListSelectionMode
+        {
+            get => (SelectionMode)GetValue(ListSelectionModeProperty);
+            set => SetValue(ListSelectionModeProperty, value);
+        }
+
+
+
+
+        public ListViewUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
