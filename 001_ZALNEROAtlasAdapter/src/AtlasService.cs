@@ -97,6 +97,7 @@ namespace ZALNERO.Atlas.Adapter
             {
                 Guid = (Guid)element.Attribute(nameof(Guid));
                 ApplicationName = (string)element.Attribute(nameof(ApplicationName));
+                LocalizedNames = element.Elements("name").ToDictionary(n => (string)n.Attribute("culture"), n => n.Value);
                 ExecutablePath = (string)element.Attribute(nameof(ExecutablePath));
                 AllowSwitchPatient = (bool?)element.Attribute(nameof(AllowSwitchPatient)) ?? true;
                 IsConnected = (bool?)element.Attribute(nameof(IsConnected)) ?? false;
@@ -106,6 +107,8 @@ namespace ZALNERO.Atlas.Adapter
             public Guid Guid { get; }
 
             public string ApplicationName { get; }
+
+            public IDictionary<string, string> LocalizedNames { get; }
 
             public string ExecutablePath { get; }
 

@@ -12,6 +12,9 @@ namespace ZALNERO.Atlas.Interface
 
         string ApplicationName { get; }
 
+        /// <summary>The application's name by culture or language name, such as "de".</summary>
+        IDictionary<string, string> LocalizedNames { get; }
+
         string ExecutablePath { get; }
 
         bool AllowSwitchPatient { get; }

@@ -97,7 +97,7 @@ namespace AtlasServer
                 State[name] = (int?)service.Attribute(name) ?? 0;
             }
 
-            Applications.AddRange(service.Elements("Application").Select(a => new XElement("application", a.Attributes())));
+            Applications.AddRange(service.Elements("Application").Select(a => new XElement("application", a.Attributes(), a.Elements())));
             foreach (var value in service.Elements("Value"))
             {
                 Values[(string)value.Attribute("Key")] = value.Value;

@@ -4,6 +4,7 @@
  * and listens to the event to reload page content.
  */
 using System;
+using ZALNERO.Atlas.Interface;
 
 namespace ZALNERO.Atlas.Tools.Settings
 {
