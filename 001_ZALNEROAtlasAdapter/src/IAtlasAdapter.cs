@@ -42,6 +42,17 @@ namespace ZALNERO.Atlas.Adapter
     }
 
     /// <summary>
+    /// Where a setting is kept: for the application, the database, the user, or this computer.
+    /// </summary>
+    public enum SettingScope
+    {
+        Application,
+        Database,
+        User,
+        Local
+    }
+
+    /// <summary>
     /// Keeps named values per scope.
     /// </summary>
     public interface ISettingsHelper

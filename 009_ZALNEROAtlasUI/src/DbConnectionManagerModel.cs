@@ -11,7 +11,7 @@ using SELDAVEX.Common.UI;
 using SELDAVEX.Common.UI.Contracts;
 using ZALNERO.Atlas.Interface;
 using ZALNERO.Atlas.Log;
-using ZALNERO.Atlas.UI.Commands;
+using SELDAVEX.Common.UI.Commands;
 
 namespace ZALNERO.Atlas.UI
 {

@@ -7,7 +7,7 @@
 using System.Windows;
 using System.Windows.Input;
 
-using ZALNERO.Atlas.UI.Commands;
+using SELDAVEX.Common.UI.Commands;
 
 namespace ZALNERO.Atlas.UI
 {

@@ -2,7 +2,7 @@ using SELDAVEX.Common.UI;
 using SELDAVEX.Common.UI.Extensions;
 using SELDAVEX.Common.UI.Resources;
 using ZALNERO.Atlas.Interface;
-using Logger;
+using ZALNERO.Atlas.Log;
 using System;
 using System.Data.Services.Client;
 using System.Diagnostics;

@@ -1,7 +1,7 @@
-using SELDAVEX.Common.UI.Behaviors;
+//TMP SELDAVEX.Common.UI.Behaviors
 using ZALNERO.Atlas.Tools;
-using ZALNERO.Atlas.UI.Commands;
-using Nuggets;
+using SELDAVEX.Common.UI.Commands;
+//TMP Nuggets
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

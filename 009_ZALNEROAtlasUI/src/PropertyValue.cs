@@ -1,5 +1,5 @@
 using ZALNERO.Atlas.Tools;
-using Nuggets;
+//TMP Nuggets
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

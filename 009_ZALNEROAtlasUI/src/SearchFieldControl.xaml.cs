@@ -8,14 +8,14 @@
  */
 using SELDAVEX.Common.UI.Extensions;
 using ZALNERO.Atlas.Tools;
-using ZALNERO.Atlas.UI.Commands;
+using SELDAVEX.Common.UI.Commands;
 using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using AtlasInterface;
+using ZALNERO.Atlas.Interface;
 using AtlasUI.Localization;
 
 namespace ZALNERO.Atlas.UI

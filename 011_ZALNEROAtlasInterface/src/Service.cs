@@ -57,17 +57,6 @@ namespace ZALNERO.Atlas.Interface
     }
 
     /// <summary>
-    /// Where a setting is kept: for the application, the database, the user, or this computer.
-    /// </summary>
-    public enum SettingScope
-    {
-        Application,
-        Database,
-        User,
-        Local
-    }
-
-    /// <summary>
     /// Why a connection to the Atlas service failed.
     /// </summary>
     public enum ConnectionError

@@ -106,3 +106,43 @@ namespace ZALNERO.Atlas.Adapter.DataService
         public string CreateDate { get; set; }
     }
 }
+
+namespace ZALNERO.Atlas.Adapter.DataService
+{
+    /// <summary>A hearing test of a session; Image holds XAML text of a ResourceDictionary.</summary>
+    [DataServiceKey("Id")]
+    public partial class Test
+    {
+        public int Id { get; set; }
+        public int SessionId { get; set; }
+        public string Name { get; set; }
+        public string Image { get; set; }
+    }
+
+    /// <summary>The ear a test result is for: Side is UNDEFINED, LEFT, RIGHT or BOTH.</summary>
+    [DataServiceKey("Id")]
+    public partial class TestEar
+    {
+        public int Id { get; set; }
+        public int TestId { get; set; }
+        public string Side { get; set; }
+    }
+
+    /// <summary>The outcome of a test: Status is UNDEFINED, PASS, REFER, COULD_NOT_TEST, INVALID, NOT_REQUIRED or ABORT.</summary>
+    [DataServiceKey("Id")]
+    public partial class TestStatus
+    {
+        public int Id { get; set; }
+        public int TestId { get; set; }
+        public string Status { get; set; }
+    }
+
+    /// <summary>A stored file, such as a patient's picture.</summary>
+    [DataServiceKey("Id")]
+    public partial class File
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public byte[] Image { get; set; }
+    }
+}

@@ -12,7 +12,7 @@ namespace ZALNERO.Atlas.UI.SearchBox
     /// Patient search query that exposes create, update and delete permission flags, refreshed on
     /// user or permission changes.
     /// </summary>
-    public class PatientListModel : SearchableQuery<Patient>, IMoveSessionPatientListModel
+    public class PatientListModel : SearchableQuery<Patient>, IPatientListModel
     {
         private readonly IDbLog dbLog;
         private readonly ILog log;

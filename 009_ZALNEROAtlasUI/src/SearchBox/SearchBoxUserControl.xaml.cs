@@ -11,7 +11,7 @@ namespace ZALNERO.Atlas.UI.SearchBox
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using DataServices;
+    using ZALNERO.Atlas.Adapter.DataService;
     using Interface;
     using Log;
 

@@ -10,9 +10,9 @@ using System.Windows.Threading;
 using ZALNERO.Atlas.Adapter;
 using ZALNERO.Atlas.Interface;
 using ZALNERO.Atlas.Tools;
-using ZALNERO.Atlas.UI.Commands;
+using SELDAVEX.Common.UI.Commands;
 using ZALNERO.Atlas.UI.SearchBox;
-using Nuggets.Analytics;
+//TMP Nuggets.Analytics
 
 namespace ZALNERO.Atlas.UI.SearchResult
 {

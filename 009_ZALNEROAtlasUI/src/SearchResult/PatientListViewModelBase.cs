@@ -1,9 +1,9 @@
 using ZALNERO.Atlas.Adapter.DataService;
 using ZALNERO.Atlas.Interface;
-using ZALNERO.Atlas.Interface.Services;
+//TMP ZALNERO.Atlas.Interface.Services
 using ZALNERO.Atlas.Tools;
-using ZALNERO.Atlas.UI.Converter;
-using ZALNERO.Atlas.UI.ViewModel;
+//TMP ZALNERO.Atlas.UI.Converter
+//TMP ZALNERO.Atlas.UI.ViewModel
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;

@@ -1,0 +1,6 @@
+namespace SELDAVEX.Common.UI.Converters
+{
+    internal class Placeholder
+    {
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace ZALNERO.Atlas.UI
+{
+    /// <summary>
+    /// Marks a method that raises PropertyChanged for the property named by its parameter, for
+    /// code analysis.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+    {
+        public NotifyPropertyChangedInvocatorAttribute()
+        {
+        }
+
+        public NotifyPropertyChangedInvocatorAttribute(string parameterName)
+        {
+            ParameterName = parameterName;
+        }
+
+        public string ParameterName { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZALNERO.Atlas.Tools.Converters
+{
+    internal class Placeholder
+    {
+    }
+}

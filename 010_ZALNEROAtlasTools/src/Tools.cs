@@ -1,0 +1,6 @@
+namespace ZALNERO.Atlas.Tools
+{
+    public static class Tools
+    {
+    }
+}
