@@ -57,6 +57,11 @@ namespace ZALNERO.Atlas.Adapter
     /// </summary>
     public interface ISettingsHelper
     {
+        /// <summary>Raised with the setting's name when a Database setting was changed.</summary>
+        event EventHandler<string> DatabaseSettingsChanged;
+
+        bool Exists(string name, SettingScope scope);
+
         T GetSetting<T>(string name, SettingScope scope);
 
         void SetSetting(object sender, string name, SettingScope scope, object value);

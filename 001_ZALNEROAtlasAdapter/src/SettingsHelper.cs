@@ -28,6 +28,13 @@ namespace ZALNERO.Atlas.Adapter
             this.localFile = localFile;
         }
 
+        public event EventHandler<string> DatabaseSettingsChanged;
+
+        public bool Exists(string name, SettingScope scope)
+        {
+            return Load(scope).Any(s => s.Name == name);
+        }
+
         /// <summary>The stored value converted to T, or default(T) when there is none.</summary>
         public T GetSetting<T>(string name, SettingScope scope)
         {
@@ -52,6 +59,11 @@ namespace ZALNERO.Atlas.Adapter
                 {
                     ((AtlasService)adapter.Service).SetValue(Key(scope), writer.ToString());
                 }
+            }
+
+            if (scope == SettingScope.Database)
+            {
+                DatabaseSettingsChanged?.Invoke(sender, name);
             }
         }
 

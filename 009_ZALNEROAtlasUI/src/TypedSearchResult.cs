@@ -7,6 +7,8 @@ using ZALNERO.Atlas.Adapter;
 using ZALNERO.Atlas.Interface;
 using ZALNERO.Atlas.Tools.Search;
 using ZALNERO.Atlas.UI.Converters;
+using ZALNERO.Atlas.Adapter.DataService;
+using ZALNERO.Atlas.Tools.Converters;
 using ZALNERO.Atlas.UI.Properties;
 using ZALNERO.Atlas.UI.SearchBox;
 using ZALNERO.Atlas.UI.SearchResult;

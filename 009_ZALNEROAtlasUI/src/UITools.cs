@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using AtlasUI.Localization;
 using ZALNERO.Atlas.Adapter;
+using ZALNERO.Atlas.Adapter.DataService;
 using ZALNERO.Atlas.Log;
 using ZALNERO.Atlas.Tools;
 using ZALNERO.Atlas.UI.Properties;

@@ -13,6 +13,8 @@ namespace ZALNERO.Atlas.UI
         /// <summary>
         /// The grid view and the open test view are shown in combination.
         /// </summary>
-        CombinedView
+        CombinedView,
+
+        ExtendedView = GridView
     }
 }

@@ -39,9 +39,23 @@ namespace ZALNERO.Atlas.Tools
             return text?.Replace("{", "{{").Replace("}", "}}");
         }
 
-        public static IEnumerable<T> OrEmptyIfNull<T>(IEnumerable<T> source)
+        public static IEnumerable<T> OrEmptyIfNull<T>(this IEnumerable<T> source)
         {
             return source ?? Enumerable.Empty<T>();
+        }
+
+        /// <summary>The text without any white space.</summary>
+        public static string RemoveWhitespace(this string text)
+        {
+            return new string(text.Where(c => !char.IsWhiteSpace(c)).ToArray());
+        }
+
+        /// <summary>
+        /// Hands a user action to the analyzer, when there is one.
+        /// </summary>
+        public static void StopWatch(object sender, IAnalyzer analyzer, string action, string name)
+        {
+            analyzer?.Record(sender, action, name);
         }
 
         /// <summary>

@@ -74,11 +74,11 @@ namespace ZALNERO.Atlas.Interface
     }
 
     /// <summary>
-    /// Records how long the user's actions take.
+    /// Records the user's actions, such as switching a list's view.
     /// </summary>
     public interface IAnalyzer
     {
-        void Record(object sender, string action, string name, TimeSpan duration);
+        void Record(object sender, string action, string name);
     }
 
     /// <summary>

@@ -49,18 +49,35 @@ namespace ZALNERO.Atlas.Adapter
         }
 
         /// <summary>
-        /// Saves the pending changes; a failure goes to the handler and gives false.
+        /// Loads a navigation property of a tracked entity; a failure that the handler takes
+        /// (returns true for) gives false, any other is thrown.
         /// </summary>
-        public static bool TrySaveChanges(this DataServiceContext context, Action<Exception> exceptionHandler)
+        public static bool TryLoadProperty(this DataServiceContext context, object entity, string propertyName, Func<Exception, bool> exceptionHandler)
+        {
+            try
+            {
+                context.LoadProperty(entity, propertyName);
+                return true;
+            }
+            catch (Exception ex) when (exceptionHandler(ex))
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Saves the pending changes; a failure that the handler takes gives false, any other is
+        /// thrown.
+        /// </summary>
+        public static bool TrySaveChanges(this DataServiceContext context, Func<Exception, bool> exceptionHandler)
         {
             try
             {
                 context.SaveChanges();
                 return true;
             }
-            catch (Exception ex) when (ex is DataServiceRequestException || ex is InvalidOperationException)
+            catch (Exception ex) when (exceptionHandler(ex))
             {
-                exceptionHandler?.Invoke(ex);
                 return false;
             }
         }

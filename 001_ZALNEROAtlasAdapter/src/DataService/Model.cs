@@ -27,8 +27,11 @@ namespace ZALNERO.Atlas.Adapter.DataService
         public string InsuranceNumber { get; set; }
         public string Physician { get; set; }
         public int? ClinicId { get; set; }
+        public int? ImageId { get; set; }
         public string CreateDate { get; set; }
         public string UpdateDate { get; set; }
+        /// <summary>The patient's picture (ImageId).</summary>
+        public File Files { get; set; }
     }
 
     [DataServiceKey("Id")]

@@ -9,6 +9,7 @@ namespace ZALNERO.Atlas.UI.Converters
     using ZALNERO.Atlas.Adapter.DataService;
     using global::ZALNERO.Atlas.UI.Properties;
     using File = global::ZALNERO.Atlas.Adapter.DataService.File;
+    using Resources = global::ZALNERO.Atlas.UI.Properties.Images;
 
     /// <summary>
     /// The image stream to image source converter.

@@ -1,6 +1,0 @@
-namespace SELDAVEX.Common.UI.Converters
-{
-    internal class Placeholder
-    {
-    }
-}

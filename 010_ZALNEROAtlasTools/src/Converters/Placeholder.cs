@@ -1,6 +1,0 @@
-namespace ZALNERO.Atlas.Tools.Converters
-{
-    internal class Placeholder
-    {
-    }
-}
