@@ -60,7 +60,7 @@ namespace ZALNERO.Atlas.Tests
         {
             Assert.Equal("Unsaved data exists in: {0}", AtlasUI.Localization.Resources.CommonDialogs_InfoFormat_UnsavedDataExist);
             Assert.Equal("DialogBase_InfoAccessText_Ok", BririDor.Localization.Resources.DialogBase_InfoAccessText_Ok);
-            Assert.Equal("GDT Module", GDT.Localization.Resources.App_InfoHeader_ModuleTitle);
+            Assert.Equal("GDT Module", global::GDT.Localization.Resources.App_InfoHeader_ModuleTitle);
         }
 
         public class Registered

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Windows;
-using ZALNERO.Atlas.GDT.Utils;
+using ZALNERO.Atlas.Tools;
 using GDT.Localization;
 
 namespace ZALNERO.Atlas.GDT.Logic

@@ -4,7 +4,6 @@ using ZALNERO.Atlas.Interface;
 using ZALNERO.Atlas.Tools;
 using ZALNERO.Atlas.Tools.Settings;
 using ZALNERO.Atlas.GDT.View;
-using ZALNERO.Atlas.Addin.Gdt.View;
 using System;
 using GDT.Localization;
 

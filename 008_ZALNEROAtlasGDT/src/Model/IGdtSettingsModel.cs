@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Collections.Generic;
-using hnWin = Hardcodet.Wpf.TaskbarNotification.TaskbarIcon;
+using hnWin = H.NotifyIcon.TaskbarIcon;
 using ZALNERO.Atlas.Interface;
 
 namespace ZALNERO.Atlas.GDT.Model

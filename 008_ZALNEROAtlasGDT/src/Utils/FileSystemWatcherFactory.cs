@@ -1,0 +1,23 @@
+using System.IO;
+
+namespace ZALNERO.Atlas.GDT.Utils
+{
+    /// <summary>
+    /// Creates watchers over System.IO.FileSystemWatcher.
+    /// </summary>
+    public class FileSystemWatcherFactory : IFileSystemWatcherFactory
+    {
+        public IFileSystemWatcher Create(string path)
+        {
+            return new SystemFileSystemWatcher(path);
+        }
+
+        private class SystemFileSystemWatcher : FileSystemWatcher, IFileSystemWatcher
+        {
+            public SystemFileSystemWatcher(string path)
+                : base(path)
+            {
+            }
+        }
+    }
+}

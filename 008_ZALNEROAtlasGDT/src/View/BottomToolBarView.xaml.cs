@@ -1,0 +1,10 @@
+namespace ZALNERO.Atlas.GDT.View
+{
+    public partial class BottomToolBarView
+    {
+        public BottomToolBarView()
+        {
+            InitializeComponent();
+        }
+    }
+}
