@@ -196,6 +196,24 @@ namespace ZALNERO.Atlas.Tests
             Assert.Equal(new[] { global::GDT.Localization.Resources.NotificationViewModel_InfoHeader_LoginRequired }, notices);
         }
 
+        [Fact]
+        public void StartAndStopOfTheWatchingAreLoggedInTheHistory()
+        {
+            Directory.CreateDirectory(exportDirectory);
+            using (var watcher = new GDT.Utils.FileSystemWatcherFactory().Create(exportDirectory))
+            {
+                var processingMode = new ProcessingModeService(watcher, history);
+                processingMode.IsProcessing = true;
+                Assert.True(watcher.EnableRaisingEvents);
+                processingMode.IsProcessing = true;
+                processingMode.IsProcessing = false;
+
+                Assert.False(watcher.EnableRaisingEvents);
+                Assert.Equal(new[] { "GDT watching path " + exportDirectory, "GDT watcher stopped for path " + exportDirectory },
+                    history.Entries.Select(e => e.Item2.Split(new[] { " for files" }, StringSplitOptions.None)[0]));
+            }
+        }
+
         public void Dispose()
         {
             atlas.Dispose();

@@ -200,14 +200,25 @@ namespace ZALNERO.Atlas.GDT.Logic
                 return;
             }
 
+            ExportPatient(patient, request, settingsModel.ExportDirectory);
+        }
+
+        /// <summary>
+        /// Writes the patient as a TransferData set into the folder; gives false when the file
+        /// could not be written.
+        /// </summary>
+        public bool ExportPatient(Patient patient, GdtSet request, string directory)
+        {
             try
             {
-                WriteExport(CreateSet(GdtType.TransferData, patient, request));
+                WriteExport(CreateSet(GdtType.TransferData, patient, request), directory);
                 historyModel.LogExport(patient);
+                return true;
             }
             catch (IOException ex)
             {
                 log.Error(ex);
+                return false;
             }
         }
 
@@ -238,7 +249,7 @@ namespace ZALNERO.Atlas.GDT.Logic
             AddLine(set, GdtCode.TestName, session.Name);
             try
             {
-                WriteExport(set);
+                WriteExport(set, settingsModel.ExportDirectory);
                 historyModel.LogExport(session);
             }
             catch (IOException)
@@ -285,13 +296,13 @@ namespace ZALNERO.Atlas.GDT.Logic
         }
 
         /// <summary>
-        /// Writes the set into the export folder under the export file name; when that file is
-        /// there already, the number of its extension goes up (Client.001, Client.002, ...).
+        /// Writes the set into the folder under the export file name; when that file is there
+        /// already, the number of its extension goes up (Client.001, Client.002, ...).
         /// </summary>
-        private void WriteExport(GdtSet set)
+        private void WriteExport(GdtSet set, string directory)
         {
-            Directory.CreateDirectory(settingsModel.ExportDirectory);
-            var path = Path.Combine(settingsModel.ExportDirectory, settingsModel.ExportFileName);
+            Directory.CreateDirectory(directory);
+            var path = Path.Combine(directory, settingsModel.ExportFileName);
             var extension = Path.GetExtension(path).TrimStart('.');
             for (var index = int.TryParse(extension, out var number) ? number : 0; System.IO.File.Exists(path); index++)
             {
