@@ -12,7 +12,7 @@ namespace ZALNERO.Atlas.GDT.View
     /// <summary>
     /// Edits the GDT labels of the registered settings model for the host model's applications.
     /// The add command takes "application,module,module name,label,argument", as the
-    /// CommaSeparatedValuesConverter joins them; the label text displayed is "module,label,argument".
+    /// CommaSeparatedValuesConverter joins them.
     /// </summary>
     public partial class InstrumentSettingsView
     {
