@@ -55,6 +55,14 @@ namespace ZALNERO.Atlas.Tests
                 Assert.Equal(Crud.Create, change.Crud);
                 Assert.Equal(1, atlas.Adapter.Service.CurrentPatientId);
                 Assert.Equal(-1, userId);
+
+                bool? databaseConnected = null;
+                atlas.Adapter.DatabaseConnectedChanged += (s, connected) => databaseConnected = connected;
+                atlas.Server.Store.DatabaseConnected = false;
+                AtlasTestServer.WaitFor(() => databaseConnected == false);
+                atlas.Adapter.Service.BroadCast("PENDINGPATIENTCHANGE");
+                new System.Net.WebClient().UploadString(new System.Uri(atlas.Server.Uri, "service/state/CurrentUserId"), "PUT", "2");
+                AtlasTestServer.WaitFor(() => userId == 2);
             }
         }
 
