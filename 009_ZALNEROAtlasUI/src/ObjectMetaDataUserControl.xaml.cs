@@ -1,7 +1,5 @@
-//TMP SELDAVEX.Common.UI.Behaviors
 using ZALNERO.Atlas.Tools;
 using SELDAVEX.Common.UI.Commands;
-//TMP Nuggets
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,5 +1,4 @@
 using ZALNERO.Atlas.Tools;
-//TMP Nuggets
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Data.Services.Client;
 using System.Linq;
 using System.Runtime.CompilerServices;
-//TMP ZALNERO.AppModules.AppFramework
 using ZALNERO.Atlas.Adapter;
 using ZALNERO.Atlas.Adapter.DataService;
 using ZALNERO.Atlas.Interface;

@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using SELDAVEX.Common.UI;
 using ZALNERO.Atlas.Adapter;
-//TMP ZALNERO.Atlas.Model
 using ZALNERO.Atlas.Tools;
 
 namespace ZALNERO.Atlas.UI.SearchResult

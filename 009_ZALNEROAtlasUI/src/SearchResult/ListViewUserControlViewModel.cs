@@ -12,7 +12,6 @@ using ZALNERO.Atlas.Interface;
 using ZALNERO.Atlas.Tools;
 using SELDAVEX.Common.UI.Commands;
 using ZALNERO.Atlas.UI.SearchBox;
-//TMP Nuggets.Analytics
 
 namespace ZALNERO.Atlas.UI.SearchResult
 {

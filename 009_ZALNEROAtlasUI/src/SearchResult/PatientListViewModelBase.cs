@@ -1,9 +1,6 @@
 using ZALNERO.Atlas.Adapter.DataService;
 using ZALNERO.Atlas.Interface;
-//TMP ZALNERO.Atlas.Interface.Services
 using ZALNERO.Atlas.Tools;
-//TMP ZALNERO.Atlas.UI.Converter
-//TMP ZALNERO.Atlas.UI.ViewModel
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
