@@ -14,6 +14,7 @@ namespace ZALNERO.Atlas.UI.SearchBox
     using ZALNERO.Atlas.Adapter.DataService;
     using Interface;
     using Log;
+    using Commands = SELDAVEX.Common.UI.Commands;
 
     /// <summary>
     /// Interaction logic for SearchBoxUserControl.xaml
@@ -288,13 +289,13 @@ namespace ZALNERO.Atlas.UI.SearchBox
         public SearchBoxUserControl()
         {
             this.log = LogManager.GetLog();
-            this.SearchButtonClickedCommand = new SELDAVEX.Common.UI.Commands.DelegateCommand(this.SearchButtonClickedCommandImplementation);
-            this.CancelButtonClickedCommand = new SELDAVEX.Common.UI.Commands.DelegateCommand(this.CancelButtonClickedCommandImplementation);
-            this.EnterCommand = new SELDAVEX.Common.UI.Commands.DelegateCommand(this.EnterCommandImplementation);
+            this.SearchButtonClickedCommand = new Commands.DelegateCommand(this.SearchButtonClickedCommandImplementation);
+            this.CancelButtonClickedCommand = new Commands.DelegateCommand(this.CancelButtonClickedCommandImplementation);
+            this.EnterCommand = new Commands.DelegateCommand(this.EnterCommandImplementation);
             // Clearing the text always raises a search, even in manual mode, because
             // OnSearchTextChanged lets empty text through.
-            this.EscapeCommand = new SELDAVEX.Common.UI.Commands.DelegateCommand(o => this.SearchText = string.Empty);
-            this.InstantSearchCommand = new SELDAVEX.Common.UI.Commands.DelegateCommand(c => this.SearchButtonClickedCommandImplementation(null));
+            this.EscapeCommand = new Commands.DelegateCommand(o => this.SearchText = string.Empty);
+            this.InstantSearchCommand = new Commands.DelegateCommand(c => this.SearchButtonClickedCommandImplementation(null));
             this.SearchRequest += (c, d) => { };
             this.InitializeComponent();
             this.WatermarkText = (SearchPolicies.Gdpr == false && SearchPolicies.AutoSuggestion > 0) ? string.Format(System.Globalization.CultureInfo.InvariantCulture, AtlasUI.Localization.Resources.SearchBoxUserControl_Action_TypeHereSearchWithAutoSuggestion, SearchPolicies.AutoSuggestion) : AtlasUI.Localization.Resources.SearchBoxUserControl_Action_TypeHereSearch;
