@@ -32,20 +32,8 @@ namespace ZALNERO.Atlas.Adapter
         /// </summary>
         public static bool TryLoadProperty(this DataServiceContext context, object entity, string propertyName)
         {
-            if (context == null || entity == null)
-            {
-                return false;
-            }
-
-            try
-            {
-                context.LoadProperty(entity, propertyName);
-                return true;
-            }
-            catch (Exception ex) when (ex is DataServiceQueryException || ex is DataServiceRequestException || ex is DataServiceClientException || ex is InvalidOperationException)
-            {
-                return false;
-            }
+            return context != null && entity != null && context.TryLoadProperty(entity, propertyName,
+                ex => ex is DataServiceQueryException || ex is DataServiceRequestException || ex is DataServiceClientException || ex is InvalidOperationException);
         }
 
         /// <summary>
