@@ -1,5 +1,6 @@
 using System.Data.Services.Client;
 using System.Linq;
+using System.Threading;
 using Xunit;
 using ZALNERO.Atlas.Adapter;
 using ZALNERO.Atlas.Adapter.DataService;
@@ -67,6 +68,48 @@ namespace ZALNERO.Atlas.Tests
         }
 
         [Fact]
+        public void TheAdapterRaisesItsEventsOnTheContextItWasCreatedOn()
+        {
+            var previous = SynchronizationContext.Current;
+            var context = new RecordingContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                using (var atlas = new AtlasTestServer())
+                {
+                    var raised = false;
+                    var raisedIn = (SynchronizationContext)null;
+                    atlas.Adapter.DatabaseConnectedChanged += (s, connected) =>
+                    {
+                        raisedIn = SynchronizationContext.Current;
+                        raised = true;
+                    };
+                    atlas.Server.Store.DatabaseConnected = false;
+                    AtlasTestServer.WaitFor(() => raised);
+                    Assert.Same(context, raisedIn);
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        /// <summary>Runs what is posted to it on a pool thread, with itself as the current context.</summary>
+        private class RecordingContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    SetSynchronizationContext(this);
+                    callback(state);
+                    SetSynchronizationContext(null);
+                });
+            }
+        }
+
+        [Fact]
         public void RightsAreOredWithinACodeAndAndedAcrossCodes()
         {
             using (var atlas = new AtlasTestServer())
@@ -101,6 +144,10 @@ namespace ZALNERO.Atlas.Tests
                 var permissions = new Permissions(atlas.Adapter);
                 atlas.Server.Store.State["CurrentUserId"] = 0;
                 Assert.Null(atlas.Adapter.CurrentUser);
+                // A key that the server does not hold gives no user either.
+                atlas.Server.Store.State["CurrentUserId"] = 99;
+                Assert.Null(atlas.Adapter.CurrentUser);
+                Assert.Null(atlas.Adapter.CurrentExaminer);
                 Assert.Equal(Crud.None, permissions.GetPermission(PermissionObject.Patient));
             }
 

@@ -14,13 +14,15 @@ namespace ZALNERO.Atlas.Adapter
     /// Connects to the Atlas server at the given address: the data service under "data/" and the
     /// coordination service under "service/". The server's change events are read in the
     /// background and raised as UserChanged, ClinicChanged, DataChanged and
-    /// DatabaseConnectedChanged, on the reading thread.
+    /// DatabaseConnectedChanged, posted to the synchronization context current at its creation
+    /// (the UI thread), or on the reading thread when there was none.
     /// </summary>
     public class AtlasAdapter : IAtlasAdapter, IDisposable
     {
         private readonly AtlasService service;
         private readonly Timer eventReader;
         private readonly object readLock = new object();
+        private readonly SynchronizationContext eventContext = SynchronizationContext.Current;
         private int lastEvent;
         private bool databaseConnected;
         private Dictionary<string, int> maxLengths;
@@ -154,13 +156,14 @@ namespace ZALNERO.Atlas.Adapter
                     switch ((string)change.Attribute("kind"))
                     {
                         case "User":
-                            UserChanged?.Invoke(this, id);
+                            Raise(() => UserChanged?.Invoke(this, id));
                             break;
                         case "Clinic":
-                            ClinicChanged?.Invoke(this, id);
+                            Raise(() => ClinicChanged?.Invoke(this, id));
                             break;
                         case "Data":
-                            DataChanged?.Invoke(this, new Change(change));
+                            var changed = new Change(change);
+                            Raise(() => DataChanged?.Invoke(this, changed));
                             break;
                     }
                 }
@@ -181,7 +184,19 @@ namespace ZALNERO.Atlas.Adapter
             }
 
             databaseConnected = connected;
-            DatabaseConnectedChanged?.Invoke(this, connected);
+            Raise(() => DatabaseConnectedChanged?.Invoke(this, connected));
+        }
+
+        private void Raise(Action raise)
+        {
+            if (eventContext == null)
+            {
+                raise();
+            }
+            else
+            {
+                eventContext.Post(state => raise(), null);
+            }
         }
 
         private class Change : IHaveChanged

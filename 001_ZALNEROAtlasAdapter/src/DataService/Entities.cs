@@ -17,6 +17,7 @@ namespace ZALNERO.Atlas.Adapter.DataService
             ResolveName = type => ServerNamespace + type.Name;
             ResolveType = name => typeof(Entities).Assembly.GetType(typeof(Entities).Namespace + "." + name.Substring(name.LastIndexOf('.') + 1));
             IgnoreMissingProperties = true;
+            IgnoreResourceNotFoundException = true;
         }
 
         public DataServiceQuery<Patient> Patient => CreateQuery<Patient>(nameof(Patient));

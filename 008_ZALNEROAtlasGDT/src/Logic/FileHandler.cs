@@ -14,6 +14,8 @@ namespace ZALNERO.Atlas.GDT.Logic
     public class FileHandler : IDisposable
     {
         private readonly IFileSystemWatcher fileSystemWatcher;
+        // The thread that created the handler (the UI thread) receives the event.
+        private readonly Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
         private ILog log;
 
         public FileHandler(IFileSystemWatcher fileSystemWatcher)
@@ -47,7 +49,7 @@ namespace ZALNERO.Atlas.GDT.Logic
             var fileInfo = new FileInfo(filePath);
             if (GdpFileFound != null)
             {
-                Dispatcher.CurrentDispatcher.Invoke(GdpFileFound, DispatcherPriority.Normal, this, fileInfo);
+                dispatcher.Invoke(GdpFileFound, DispatcherPriority.Normal, this, fileInfo);
             }
         }
 
@@ -56,7 +58,7 @@ namespace ZALNERO.Atlas.GDT.Logic
             var fileInfo = new FileInfo(fileSystemEventArgs.FullPath);
             if (GdpFileFound != null)
             {
-                Dispatcher.CurrentDispatcher.Invoke(GdpFileFound, DispatcherPriority.Normal, this, fileInfo);
+                dispatcher.Invoke(GdpFileFound, DispatcherPriority.Normal, this, fileInfo);
             }
         }
     }
