@@ -197,12 +197,11 @@ namespace ZALNERO.Atlas.Tests
         }
 
         [Fact]
-        public void StartAndStopOfTheWatchingAreLoggedInTheHistory()
+        public void StartAndStopOfTheWatchingAreLoggedInTheHistoryAndTheWatcherFollowsTheSettings()
         {
-            Directory.CreateDirectory(exportDirectory);
             using (var watcher = new GDT.Utils.FileSystemWatcherFactory().Create(exportDirectory))
             {
-                var processingMode = new ProcessingModeService(watcher, history);
+                var processingMode = new ProcessingModeService(watcher, history, settings);
                 processingMode.IsProcessing = true;
                 Assert.True(watcher.EnableRaisingEvents);
                 processingMode.IsProcessing = true;
@@ -211,6 +210,14 @@ namespace ZALNERO.Atlas.Tests
                 Assert.False(watcher.EnableRaisingEvents);
                 Assert.Equal(new[] { "GDT watching path " + exportDirectory, "GDT watcher stopped for path " + exportDirectory },
                     history.Entries.Select(e => e.Item2.Split(new[] { " for files" }, StringSplitOptions.None)[0]));
+
+                // A folder set on the settings page is created and watched, with the pattern set there.
+                var importDirectory = Path.Combine(exportDirectory, "Import");
+                settings.ImportDirectory = importDirectory;
+                settings.ImportFileName = "*.001";
+                Assert.True(Directory.Exists(importDirectory));
+                Assert.Equal(importDirectory, watcher.Path);
+                Assert.Equal("*.001", watcher.Filter);
             }
         }
 

@@ -73,7 +73,7 @@ namespace ZALNERO.Atlas.GDT
             IoCBuilder.RegisterInstance<IGdtHostModel>(hostModel);
             IoCBuilder.CollectViewAndViewModelMappings();
 
-            var processingMode = new ProcessingModeService(watcher, historyModel) { IsProcessing = true };
+            var processingMode = new ProcessingModeService(watcher, historyModel, settingsModel) { IsProcessing = true };
             MainWindow = new MainWindow(processingMode, settingsModel, new NavigationLogic(KnownNavigation.Gdt), new GdtNavigationModel(KnownNavigation.Gdt),
                 fileHandler, hostModel, processor);
             MainWindow.Show();
