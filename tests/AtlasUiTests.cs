@@ -85,11 +85,31 @@ namespace ZALNERO.Atlas.Tests
                 Assert.Equal(new[] { "LastName", "FirstName", "Pid" }, config.Columns.Select(c => c.DataField));
                 Assert.Equal(ViewMode.CombinedView, config.ViewMode);
 
+                object changedColumn = null;
+                config.Columns.PropertyChanged += (sender, e) => changedColumn = sender;
                 config.Columns[1].IsVisible = false;
+                // The list view reads the changed column from the sender to keep one column visible.
+                Assert.Same(config.Columns[1], changedColumn);
                 config.ViewMode = ViewMode.GridView;
                 var loaded = ColumnConfig.LoadColumnConfigFromSetting<Patient>(settings, "Columns", SettingScope.User, "PrimaryPropertiesOnPatient", "ViewMode", "Width");
                 Assert.False(loaded.Columns.Single(c => c.DataField == "FirstName").IsVisible);
                 Assert.Equal(ViewMode.GridView, loaded.ViewMode);
+            }
+        }
+
+        [Fact]
+        public void ThePracticesCategoryNamesReplaceTheDefaultLabels()
+        {
+            var names = UserDefinedFieldsSingleton.Instance.UserDefinedList;
+            UserDefinedFieldsSingleton.Instance.UserDefinedList = new[] { "Allergy", "Category2", "Category3", "Category4", "Category5", "Category6", "Category7" };
+            try
+            {
+                Assert.Equal("Allergy", UITools.PropertyNameToLabelString("Category1", typeof(Patient)));
+                Assert.Equal("Category2", UITools.PropertyNameToLabelString("category2", typeof(Patient)));
+            }
+            finally
+            {
+                UserDefinedFieldsSingleton.Instance.UserDefinedList = names;
             }
         }
 

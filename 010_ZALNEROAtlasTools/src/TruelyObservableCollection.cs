@@ -7,7 +7,7 @@ namespace ZALNERO.Atlas.Tools
 {
     /// <summary>
     /// An observable collection that also raises PropertyChanged when a property of one of its
-    /// items changes, with the item's event arguments.
+    /// items changes, with the item as sender and the item's event arguments.
     /// </summary>
     public class TruelyObservableCollection<T> : ObservableCollection<T> where T : INotifyPropertyChanged
     {
@@ -23,10 +23,15 @@ namespace ZALNERO.Atlas.Tools
             }
         }
 
-        public new event PropertyChangedEventHandler PropertyChanged
+        /// <summary>
+        /// Raised for the collection's own properties, and for an item's with the item as sender.
+        /// </summary>
+        public new event PropertyChangedEventHandler PropertyChanged;
+
+        protected override void OnPropertyChanged(PropertyChangedEventArgs e)
         {
-            add => base.PropertyChanged += value;
-            remove => base.PropertyChanged -= value;
+            base.OnPropertyChanged(e);
+            PropertyChanged?.Invoke(this, e);
         }
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
@@ -56,7 +61,7 @@ namespace ZALNERO.Atlas.Tools
 
         private void ItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            OnPropertyChanged(e);
+            PropertyChanged?.Invoke(sender, e);
         }
     }
 }
