@@ -95,14 +95,18 @@ namespace Microsoft.Xaml.Behaviors
     [System.Windows.Markup.ContentProperty("Actions")]
     public class EventTrigger : AttachableObject
     {
+        // A dependency property, so that the actions take the trigger's binding context.
+        public static readonly DependencyProperty ActionsProperty = DependencyProperty.Register(
+            "Actions", typeof(TriggerActionCollection), typeof(EventTrigger));
+
         public EventTrigger()
         {
-            Actions = new TriggerActionCollection();
+            SetValue(ActionsProperty, new TriggerActionCollection());
         }
 
         public string EventName { get; set; }
 
-        public TriggerActionCollection Actions { get; }
+        public TriggerActionCollection Actions => (TriggerActionCollection)GetValue(ActionsProperty);
 
         protected override void OnAttached()
         {

@@ -1,3 +1,5 @@
+using System.Windows.Input;
+
 namespace ZALNERO.Atlas.UI.SearchResult
 {
     public interface IListViewUserControlViewModelBase
@@ -13,5 +15,15 @@ namespace ZALNERO.Atlas.UI.SearchResult
         /// in those cases, we would not show the birth time which for patient_search is shown
         /// </summary>
         bool ShowBirthTime { get; set; }
+
+        /// <summary>
+        /// Sorts by the column whose header was clicked; the parameter is the click's event arguments.
+        /// </summary>
+        ICommand HeaderClickedCommand { get; }
+
+        /// <summary>
+        /// Loads the next page when the list is scrolled to its end.
+        /// </summary>
+        ICommand ScrolledToEndCommand { get; }
     }
 }

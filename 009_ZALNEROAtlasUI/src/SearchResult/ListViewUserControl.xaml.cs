@@ -57,5 +57,21 @@ namespace ZALNERO.Atlas.UI.SearchResult
         {
             InitializeComponent();
         }
+
+        private void ListViewOnHeaderClick(object sender, RoutedEventArgs e)
+        {
+            (ViewModel as IListViewUserControlViewModelBase)?.HeaderClickedCommand.Execute(e);
+        }
+
+        /// <summary>
+        /// Scrolling down to the end of the list asks the view model for the next page.
+        /// </summary>
+        private void ListViewOnScrollChanged(object sender, ScrollChangedEventArgs e)
+        {
+            if (e.VerticalChange > 0 && e.VerticalOffset + e.ViewportHeight >= e.ExtentHeight)
+            {
+                (ViewModel as IListViewUserControlViewModelBase)?.ScrolledToEndCommand.Execute(null);
+            }
+        }
     }
 }
