@@ -1,10 +1,11 @@
 // Stand-in for Microsoft.Xaml.Behaviors (not served by the package registry): only the members the
-// project calls: Behavior<T>, TriggerAction<T>, and the Interaction.Behaviors / Interaction.Triggers
-// attached collections with an EventTrigger that XAML uses to attach them.
+// project calls: Behavior<T>, TriggerAction<T>, the Interaction.Behaviors / Interaction.Triggers
+// attached collections with an EventTrigger that XAML uses to attach them, and InvokeCommandAction.
 using System;
 using System.Collections.Specialized;
 using System.Reflection;
 using System.Windows;
+using System.Windows.Input;
 
 namespace Microsoft.Xaml.Behaviors
 {
@@ -58,6 +59,39 @@ namespace Microsoft.Xaml.Behaviors
     }
 
     /// <summary>Attaches every item added to it to the owner element.</summary>
+    /// <summary>Runs Command with CommandParameter, or with the event's arguments when PassEventArgsToCommand is set.</summary>
+    public class InvokeCommandAction : TriggerAction<DependencyObject>
+    {
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(
+            "Command", typeof(ICommand), typeof(InvokeCommandAction));
+
+        public static readonly DependencyProperty CommandParameterProperty = DependencyProperty.Register(
+            "CommandParameter", typeof(object), typeof(InvokeCommandAction));
+
+        public ICommand Command
+        {
+            get => (ICommand)GetValue(CommandProperty);
+            set => SetValue(CommandProperty, value);
+        }
+
+        public object CommandParameter
+        {
+            get => GetValue(CommandParameterProperty);
+            set => SetValue(CommandParameterProperty, value);
+        }
+
+        public bool PassEventArgsToCommand { get; set; }
+
+        protected override void Invoke(object parameter)
+        {
+            var commandParameter = CommandParameter ?? (PassEventArgsToCommand ? parameter : null);
+            if (Command != null && Command.CanExecute(commandParameter))
+            {
+                Command.Execute(commandParameter);
+            }
+        }
+    }
+
     public class AttachableCollection<T> : FreezableCollection<T> where T : AttachableObject
     {
         internal DependencyObject Owner;

@@ -25,5 +25,10 @@ namespace ZALNERO.Atlas.UI.SearchResult
         /// Loads the next page when the list is scrolled to its end.
         /// </summary>
         ICommand ScrolledToEndCommand { get; }
+
+        /// <summary>
+        /// Runs with the selected item when a row is double-clicked.
+        /// </summary>
+        ICommand MouseDoubleClickCommand { get; }
     }
 }

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace ZALNERO.Atlas.UI.SearchResult
 {
@@ -61,6 +62,15 @@ namespace ZALNERO.Atlas.UI.SearchResult
         private void ListViewOnHeaderClick(object sender, RoutedEventArgs e)
         {
             (ViewModel as IListViewUserControlViewModelBase)?.HeaderClickedCommand.Execute(e);
+        }
+
+        private void ListViewItemOnMouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var command = (ViewModel as IListViewUserControlViewModelBase)?.MouseDoubleClickCommand;
+            if (command?.CanExecute(listView.SelectedItem) == true)
+            {
+                command.Execute(listView.SelectedItem);
+            }
         }
 
         /// <summary>
