@@ -64,6 +64,8 @@ namespace ZALNERO.Atlas.Tests
             Assert.NotEqual("Server=db;Password=geheim", secret);
             Assert.Equal("Server=db;Password=geheim", crypto.Decrypt(secret));
             Assert.Equal(string.Empty, crypto.Encrypt(string.Empty));
+            // A short key is padded to the smallest legal size, 128 bits for AES.
+            Assert.Equal(16, crypto.GetLegalKey("abc").Length);
 
             Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", SymmCrypto.Hash("abc"));
         }

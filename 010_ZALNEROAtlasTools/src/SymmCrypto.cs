@@ -97,7 +97,8 @@ namespace ZALNERO.Atlas.Tools
                 sTemp = currentKey;
             }
 
-            return System.Convert.FromBase64String(sTemp);
+            // One byte a character, as the sizes above count eight bits a character.
+            return Encoding.ASCII.GetBytes(sTemp);
         }
 
         public string Encrypt(string source)
@@ -155,6 +156,8 @@ namespace ZALNERO.Atlas.Tools
             var i = (int)outFs.Length;
             var strOut = new byte[i];
             System.Buffer.BlockCopy(value, 0, strOut, 0, i);
+            cs.Dispose();
+            transform.Dispose();
             return strOut;
         }
 
@@ -172,7 +175,10 @@ namespace ZALNERO.Atlas.Tools
             // conver the source string to a byte array
             byte[] byIn = System.Convert.FromBase64String(source);
             MemoryStream ms = new MemoryStream(byIn, 0, byIn.Length);
-            return Decrypt(ms).ReadToEnd();
+            using (var reader = Decrypt(ms))
+            {
+                return reader.ReadToEnd();
+            }
         }
         public StreamReader Decrypt(Stream file)
         {

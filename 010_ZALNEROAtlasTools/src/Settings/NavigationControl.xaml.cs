@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -160,6 +162,12 @@ namespace ZALNERO.Atlas.Tools.Settings
 
             if (navigationControl == null) return;
 
+            var oldLogic = e.OldValue as INavigationLogic;
+            if (oldLogic != null)
+            {
+                oldLogic.CurrentNavigationItemChanged -= navigationControl.NavigationLogicOnCurrentNavigationItemChanged;
+            }
+
             if (navigationControl.NavigationLogic != null)
             {
                 navigationControl.NavigationLogic.CurrentNavigationItemChanged += navigationControl.NavigationLogicOnCurrentNavigationItemChanged;
@@ -174,13 +182,24 @@ namespace ZALNERO.Atlas.Tools.Settings
 
             if (control == null) return;
 
+            var oldModel = dependencyPropertyChangedEventArgs.OldValue as INavigationModel;
+            if (oldModel != null)
+            {
+                oldModel.PropertyChanged -= control.NavigationModelOnPropertyChanged;
+            }
+
             if (control.NavigationModel != null)
             {
                 control.UpdateFromNavigationModel();
-                control.NavigationModel.PropertyChanged += (sender, args) => control.UpdateFromNavigationModel();
+                control.NavigationModel.PropertyChanged += control.NavigationModelOnPropertyChanged;
             }
 
             control.UpdateNavigation();
+        }
+
+        private void NavigationModelOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            UpdateFromNavigationModel();
         }
 
         private void UpdateFromNavigationModel()
@@ -192,6 +211,8 @@ namespace ZALNERO.Atlas.Tools.Settings
                 Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(UpdateFromNavigationModel));
                 return;
             }
+
+            if (NavigationItems == null) return;
 
             // Cleared in place rather than replaced, so bindings keep the same collection
             // instance.
@@ -314,6 +335,13 @@ namespace ZALNERO.Atlas.Tools.Settings
             // with null after construction.
             BreadCrumbs = BreadCrumbs ?? new ObservableCollection<IViewNavigatorTreeItem>();
             NavigationItems = NavigationItems ?? new ObservableCollection<SettingsMenuItem>();
+            // Unloaded removed the subscription to the logic, so a control loaded again follows
+            // it once more; removing it first keeps one subscription on the first load.
+            if (NavigationLogic != null)
+            {
+                NavigationLogic.CurrentNavigationItemChanged -= NavigationLogicOnCurrentNavigationItemChanged;
+                NavigationLogic.CurrentNavigationItemChanged += NavigationLogicOnCurrentNavigationItemChanged;
+            }
             // The commands exist only from Loaded on and are null before the control is first
             // loaded.
             NavigationItemChangedCommand = new DelegateCommand(NavigationItemChangedCommandImplementation);
@@ -398,10 +426,26 @@ namespace ZALNERO.Atlas.Tools.Settings
             var control = d as NavigationControl;
             if (control == null) return;
             
+            var oldItems = e.OldValue as ObservableCollection<SettingsMenuItem>;
+            if (oldItems != null)
+            {
+                oldItems.CollectionChanged -= control.NavigationItemsOnCollectionChanged;
+            }
+
             var items = (ObservableCollection<SettingsMenuItem>) e.NewValue;
-            // This runs only when the collection instance is replaced, not when items are added to
-            // or removed from it.
-            control.IsNavigationItemsListVisible = items.Count > 0;
+            // This runs when the collection instance is replaced; items added to or removed from
+            // it update the flag through its CollectionChanged.
+            if (items != null)
+            {
+                items.CollectionChanged += control.NavigationItemsOnCollectionChanged;
+            }
+
+            control.IsNavigationItemsListVisible = items != null && items.Count > 0;
+        }
+
+        private void NavigationItemsOnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            IsNavigationItemsListVisible = NavigationItems.Count > 0;
         }
 
         /// <summary>

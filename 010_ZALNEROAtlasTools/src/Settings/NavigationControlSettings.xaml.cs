@@ -9,6 +9,8 @@
  */
 using System;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using SELDAVEX.Common.UI.Commands;
 using ZALNERO.Atlas.Interface;
@@ -27,8 +29,8 @@ namespace ZALNERO.Atlas.Tools.Settings
 
 
         /// <summary>
-        /// Its callback recomputes IsNavigationItemsListVisible only when a new collection is
-        /// assigned, so adding to or clearing the existing collection leaves the flag unchanged.
+        /// Its callback recomputes IsNavigationItemsListVisible when a new collection is assigned,
+        /// and follows that collection's changes, so adding to or clearing it updates the flag.
         /// </summary>
         public static readonly DependencyProperty NavigationItemsProperty =
             DependencyProperty.Register("NavigationItems", typeof(ObservableCollection<SettingsMenuItem>),
@@ -73,7 +75,10 @@ namespace ZALNERO.Atlas.Tools.Settings
                 return;
 
             // Subscribes so that content follows the current item; OnUnloaded removes the
-            // subscription again.
+            // subscription again, and a replaced logic loses it.
+            var oldLogic = e.OldValue as INavigationLogic;
+            if (oldLogic != null)
+                oldLogic.CurrentNavigationItemChanged -= control.NavigationLogicOnCurrentNavigationItemChanged;
             if (control.NavigationLogic != null)
                 control.NavigationLogic.CurrentNavigationItemChanged += control.NavigationLogicOnCurrentNavigationItemChanged;
 
@@ -92,15 +97,23 @@ namespace ZALNERO.Atlas.Tools.Settings
                 return;
 
             // Fills the list now, and again on every PropertyChanged the model raises, whatever
-            // property it names.
+            // property it names; a replaced model no longer does.
+            var oldModel = dependencyPropertyChangedEventArgs.OldValue as INavigationModel;
+            if (oldModel != null)
+                oldModel.PropertyChanged -= control.NavigationModelOnPropertyChanged;
             if (control.NavigationModel != null)
             {
                 control.UpdateFromNavigationModel();
-                control.NavigationModel.PropertyChanged += (sender, args) => { control.UpdateFromNavigationModel(); };
+                control.NavigationModel.PropertyChanged += control.NavigationModelOnPropertyChanged;
             }
             // UpdateNavigation does nothing until NavigationLogic is also set, so the two
             // properties may be assigned in either order.
             control.UpdateNavigation();
+        }
+
+        private void NavigationModelOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            UpdateFromNavigationModel();
         }
 
         /// <summary>
@@ -276,7 +289,8 @@ namespace ZALNERO.Atlas.Tools.Settings
         }
 
         /// <summary>
-        /// Each load replaces both commands with new instances.
+        /// Each load replaces both commands with new instances, and subscribes to the logic again
+        /// after OnUnloaded (removing first keeps one subscription on the first load).
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
@@ -284,6 +298,11 @@ namespace ZALNERO.Atlas.Tools.Settings
             VerticalContentAlignment = System.Windows.VerticalAlignment.Stretch;
             BreadCrumbs = BreadCrumbs ?? new ObservableCollection<IViewNavigatorTreeItem>();
             NavigationItems = NavigationItems ?? new ObservableCollection<SettingsMenuItem>();
+            if (NavigationLogic != null)
+            {
+                NavigationLogic.CurrentNavigationItemChanged -= NavigationLogicOnCurrentNavigationItemChanged;
+                NavigationLogic.CurrentNavigationItemChanged += NavigationLogicOnCurrentNavigationItemChanged;
+            }
             NavigationItemChangedCommand = new DelegateCommand(NavigationItemChangedCommandImplementation);
             // Back is allowed only when there is a previous crumb and that crumb is enabled. For
             // example, with crumbs [General, Network] and General disabled, the command stays
@@ -374,8 +393,19 @@ namespace ZALNERO.Atlas.Tools.Settings
             if (control == null)
                 return;
 
+            var oldItems = e.OldValue as ObservableCollection<SettingsMenuItem>;
+            if (oldItems != null)
+                oldItems.CollectionChanged -= control.NavigationItemsOnCollectionChanged;
+
             var items = (ObservableCollection<SettingsMenuItem>)e.NewValue;
-            control.IsNavigationItemsListVisible = items.Count > 0;
+            if (items != null)
+                items.CollectionChanged += control.NavigationItemsOnCollectionChanged;
+            control.IsNavigationItemsListVisible = items != null && items.Count > 0;
+        }
+
+        private void NavigationItemsOnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            IsNavigationItemsListVisible = NavigationItems.Count > 0;
         }
 
         /// <summary>
