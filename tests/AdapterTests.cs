@@ -141,6 +141,12 @@ namespace ZALNERO.Atlas.Tests
         {
             using (var atlas = new AtlasTestServer())
             {
+                // A first load of the rights that fails gives none, until they load again.
+                atlas.Set("Permission").Rows.Add(null);
+                var failed = new Permissions(atlas.Adapter);
+                atlas.Set("Permission").Rows.Remove(null);
+                Assert.Equal(Crud.None, failed.GetPermission(PermissionObject.Patient));
+
                 var permissions = new Permissions(atlas.Adapter);
                 atlas.Server.Store.State["CurrentUserId"] = 0;
                 Assert.Null(atlas.Adapter.CurrentUser);

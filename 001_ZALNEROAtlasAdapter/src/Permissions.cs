@@ -27,8 +27,8 @@ namespace ZALNERO.Atlas.Adapter
         }
 
         private IEnumerable<DataService.Group> groups;
-        private IEnumerable<DataService.Permission> permissions;
-        private IEnumerable<DataService.PermissionGroup> permissionsGroups;
+        private IEnumerable<DataService.Permission> permissions = new List<DataService.Permission>();
+        private IEnumerable<DataService.PermissionGroup> permissionsGroups = new List<DataService.PermissionGroup>();
 
         public Permissions(IAtlasAdapter adapter)
         {
@@ -80,7 +80,8 @@ namespace ZALNERO.Atlas.Adapter
                 catch (Exception ex)
                 {
                     // Query and transport failures keep the previously loaded lists, which stay
-                    // null if no load has ever succeeded; any other exception propagates.
+                    // empty (no rights) if no load has ever succeeded; any other exception
+                    // propagates.
                     if (ex is DataServiceQueryException || ex is DataServiceTransportException)
                     {
                         return;
