@@ -48,9 +48,14 @@ namespace ZALNERO.Atlas.MVVM.Behaviors {
       object viewModel = IoCBuilder.GetInstance(viewModelType);
       view.DataContext = viewModel;
       DialogService.AddMapping(viewModel, view);
-      // Removes the mapping on unload so the dialog map does not keep closed views.
+      // Removes the mapping on unload so the dialog map does not keep closed views, and adds it
+      // again when the view is loaded again.
       view.Unloaded += (s, a) => {
         DialogService.RemoveMapping(viewModel);
+      };
+      view.Loaded += (s, a) => {
+        DialogService.RemoveMapping(viewModel);
+        DialogService.AddMapping(viewModel, view);
       };
       Window aView = view as Window;
       if (aView is null) {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -14,8 +15,10 @@ namespace ZALNERO.Atlas.MVVM.Behaviors {
   public class SelectionBehavior {
     #region Dependency Properties
     //Bind its value to a collection or use the value as is
-    public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.RegisterAttached("SelectedItems", typeof(ObservableCollection<object>), typeof(SelectionBehavior), new FrameworkPropertyMetadata(new ObservableCollection<object>(), OnSelectedItemsChanged) { BindsTwoWayByDefault = true });
+    public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.RegisterAttached("SelectedItems", typeof(ObservableCollection<object>), typeof(SelectionBehavior), new FrameworkPropertyMetadata(null, OnSelectedItemsChanged) { BindsTwoWayByDefault = true });
     public static readonly DependencyProperty InitializeProperty = DependencyProperty.RegisterAttached("Initialize", typeof(bool), typeof(SelectionBehavior), new FrameworkPropertyMetadata(false, InitializeBehaviour));
+    // The list's handler of its collection's changes, moved to each collection assigned later.
+    private static readonly DependencyProperty CollectionChangedHandlerProperty = DependencyProperty.RegisterAttached("CollectionChangedHandler", typeof(NotifyCollectionChangedEventHandler), typeof(SelectionBehavior), new PropertyMetadata(null));
     #endregion
     #region AttachedProperty Getter-Setter
     public static ObservableCollection<object> GetSelectedItems(DependencyObject d) {
@@ -45,10 +48,13 @@ namespace ZALNERO.Atlas.MVVM.Behaviors {
         _listView.Tag = "NotUpdated";
         ReSetSelectedItems(_listView);
       };
-      // Watches only the collection present now; a collection assigned later is not observed.
-      GetSelectedItems(d).CollectionChanged += delegate (object a, global::System.Collections.Specialized.NotifyCollectionChangedEventArgs k) {
+      // Watches the collection present now; OnSelectedItemsChanged moves the handler to a
+      // collection assigned later.
+      NotifyCollectionChangedEventHandler collectionChanged = delegate (object a, NotifyCollectionChangedEventArgs k) {
         UpdateSelectedItems(d, GetSelectedItems(d));
       };
+      d.SetValue(CollectionChangedHandlerProperty, collectionChanged);
+      GetSelectedItems(d).CollectionChanged += collectionChanged;
     }
     public static void SetInitialize(DependencyObject d, bool value) {
       // Once true, Initialize can no longer be changed through this setter.
@@ -91,6 +97,14 @@ namespace ZALNERO.Atlas.MVVM.Behaviors {
     private static void OnSelectedItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
       if (!(d is ListView _listView)) {
         return;
+      }
+      if (d.GetValue(CollectionChangedHandlerProperty) is NotifyCollectionChangedEventHandler collectionChanged) {
+        if (e.OldValue is ObservableCollection<object> oldItems) {
+          oldItems.CollectionChanged -= collectionChanged;
+        }
+        if (e.NewValue is ObservableCollection<object> newItems) {
+          newItems.CollectionChanged += collectionChanged;
+        }
       }
       bool updating = _listView.Tag?.ToString() == "Updating";
       bool notUpdated = _listView.Tag?.ToString() == "NotUpdated";
