@@ -88,10 +88,13 @@ namespace ZALNERO.Atlas.Tests
             Assert.True(file.Removed);
             Assert.Contains(atlas.Set("Log").Rows, l => (int)l["ObjectId"] == (int)row["Id"] && (int)l["Crud"] == 1);
 
-            Process(Gdt(GdtType.TransferData, (GdtCode.PatientNumber, "5001"), (GdtCode.LastName, "Huber"), (GdtCode.FirstName, "Lena"),
-                (GdtCode.BirthDate, "24121980"), (GdtCode.Gender, "2"), (GdtCode.City, "Linz"), (GdtCode.Address, "Hauptplatz 1")));
+            var moved = Gdt(GdtType.TransferData, (GdtCode.PatientNumber, "5001"), (GdtCode.LastName, "Huber"), (GdtCode.FirstName, "Lena"),
+                (GdtCode.BirthDate, "24121980"), (GdtCode.Gender, "2"), (GdtCode.City, "Linz"), (GdtCode.Address, "Hauptplatz 1"));
+            Process(moved);
             Assert.Equal("Hauptplatz 1", PatientRow("5001")["Address"]);
             Assert.Equal(3, history.Entries.Count());
+            Assert.True(new GdtPatient(new GdtParser(moved).GdtSets.Single()).AreEqual(host.GetPatient("5001")));
+            Assert.False(new GdtPatient(new GdtParser(moved.Replace("Linz", "Wels")).GdtSets.Single()).AreEqual(host.GetPatient("5001")));
         }
 
         [Fact]

@@ -5,8 +5,8 @@ namespace ZALNERO.Atlas.GDT.Logic
     internal static class GdtPatientExtensions
     {
         /// <summary>
-        /// Both null gives true, one null gives false. Otherwise the result is true when at least
-        /// one field differs.
+        /// Both null gives true, one null gives false. Otherwise the result is true when every
+        /// field is equal.
         /// </summary>
         public static bool AreEqual(this GdtPatient gdtPatient, Patient patient)
         {
@@ -20,7 +20,7 @@ namespace ZALNERO.Atlas.GDT.Logic
                 return false;
             }
 
-            return
+            return !(
                 patient.FirstName != gdtPatient.FirstName ||
                 patient.LastName != gdtPatient.LastName ||
                 patient.BirthDate != gdtPatient.BirthDate ||
@@ -35,7 +35,7 @@ namespace ZALNERO.Atlas.GDT.Logic
                 patient.Email != gdtPatient.Email ||
                 patient.Physician != gdtPatient.Physician ||
                 patient.ZipCode != gdtPatient.ZipCode ||
-                patient.Pid != gdtPatient.PatientNumber;
+                patient.Pid != gdtPatient.PatientNumber);
         }
 
         /// <summary>

@@ -134,7 +134,7 @@ namespace ZALNERO.Atlas.GDT.Logic
                 ? hostModel.GetPatient(gdtPatient.PatientNumber)
                 : hostModel.GetPatient(gdtPatient.PatientNumber, gdtPatient.FirstName, gdtPatient.LastName, gdtPatient.BirthDate);
             var isNew = patient == null;
-            var isChanged = isNew || gdtPatient.AreEqual(patient);
+            var isChanged = isNew || !gdtPatient.AreEqual(patient);
             if (isChanged)
             {
                 patient = patient ?? new Patient();
