@@ -35,9 +35,9 @@ namespace SELDAVEX.Common.UI
                     TextWrapping = TextWrapping.Wrap
                 };
 
-                // The text block is passed only for its DPI scale. The caption must not be null
-                // here, because FormattedText rejects null text.
-                var captionWidth = MeasureCaptionSize(messageBlock, caption).Width;
+                // The text block is passed only for its DPI scale. A null caption is measured as
+                // empty, because FormattedText rejects null text.
+                var captionWidth = MeasureCaptionSize(messageBlock, caption ?? string.Empty).Width;
 
                 SetContent(messageBlock);
 
