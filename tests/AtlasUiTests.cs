@@ -85,15 +85,22 @@ namespace ZALNERO.Atlas.Tests
                 Assert.Equal(new[] { "LastName", "FirstName", "Pid" }, config.Columns.Select(c => c.DataField));
                 Assert.Equal(ViewMode.CombinedView, config.ViewMode);
 
-                object changedColumn = null;
+                object changedColumn = null, forwardedColumn = null;
                 config.Columns.PropertyChanged += (sender, e) => changedColumn = sender;
+                config.PropertyChanged += (sender, e) => forwardedColumn = sender;
                 config.Columns[1].IsVisible = false;
                 // The list view reads the changed column from the sender to keep one column visible.
                 Assert.Same(config.Columns[1], changedColumn);
+                Assert.Same(config.Columns[1], forwardedColumn);
                 config.ViewMode = ViewMode.GridView;
                 var loaded = ColumnConfig.LoadColumnConfigFromSetting<Patient>(settings, "Columns", SettingScope.User, "PrimaryPropertiesOnPatient", "ViewMode", "Width");
                 Assert.False(loaded.Columns.Single(c => c.DataField == "FirstName").IsVisible);
                 Assert.Equal(ViewMode.GridView, loaded.ViewMode);
+
+                // Without settings there are no columns, and a change is saved nowhere.
+                var unsaved = ColumnConfig.LoadColumnConfigFromSetting<Patient>(null, "Columns", SettingScope.User, "PrimaryPropertiesOnPatient", "ViewMode", "Width");
+                Assert.Empty(unsaved.Columns);
+                unsaved.ViewMode = ViewMode.GridView;
             }
         }
 
@@ -106,6 +113,13 @@ namespace ZALNERO.Atlas.Tests
             {
                 Assert.Equal("Allergy", UITools.PropertyNameToLabelString("Category1", typeof(Patient)));
                 Assert.Equal("Category2", UITools.PropertyNameToLabelString("category2", typeof(Patient)));
+                // A label maps back to its field, and a required field asked for its mark gets it.
+                Assert.Equal("Pid", UITools.PatientLocalizedFieldStrings("Patient id"));
+                Assert.Equal("Category1", UITools.PatientLocalizedFieldStrings("Allergy"));
+                Assert.Equal("First name *", UITools.PropertyNameToLabelString("FirstName", typeof(Patient), true, true));
+                // Without the practice's names the default labels stay.
+                UserDefinedFieldsSingleton.Instance.UserDefinedList = null;
+                Assert.Equal("First name", UITools.PropertyNameToLabelString("FirstName", typeof(Patient)));
             }
             finally
             {

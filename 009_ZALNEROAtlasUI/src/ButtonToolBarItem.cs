@@ -21,7 +21,7 @@ namespace ZALNERO.Atlas.UI
         /// Identifies the <see cref="ItemImage"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty ItemImageProperty =
-            DependencyProperty.Register("itemImage", typeof(Geometry), typeof(ButtonToolBarItem), new PropertyMetadata(null));
+            DependencyProperty.Register("ItemImage", typeof(Geometry), typeof(ButtonToolBarItem), new PropertyMetadata(null));
 
         /// <summary>
         /// Identifies the <see cref="KeepState"/> dependency property.

@@ -345,7 +345,7 @@ namespace ZALNERO.Atlas.UI
              "s.database_name, " +
              "m.physical_device_name, " +
              "CAST(CAST(s.backup_size / 1000000 AS INT) AS VARCHAR(14)) + ' ' + 'MB' AS backup_size, " +
-             "CAST(DATEDIFF(second, s.backup_start_date, s.backup_finish_date) AS VARCHAR(4)) + ' ' + 'Seconds' " +
+             "CAST(DATEDIFF(second, s.backup_start_date, s.backup_finish_date) AS VARCHAR(10)) + ' ' + 'Seconds' " +
              "as time_taken, s.backup_start_date, " +
              "CAST(s.first_lsn AS VARCHAR(50)) AS first_log_sequence_number, " +
              "CAST(s.last_lsn AS VARCHAR(50)) AS last_log_sequence_number, " +
@@ -395,8 +395,7 @@ namespace ZALNERO.Atlas.UI
                     // get server information
                     using (var sqlCommand = new SqlCommand(sqlGetServerInfo, sqlConnection))
                     {
-                        var sqlReader = sqlCommand.ExecuteReader();
-
+                        using (var sqlReader = sqlCommand.ExecuteReader())
                         if (sqlReader.HasRows && sqlReader.Read())
                         {
                             ProductName = sqlReader.GetString(0);
@@ -417,7 +416,7 @@ namespace ZALNERO.Atlas.UI
                     // get db space
                     using (var sqlCommand = new SqlCommand(sqlGetDatabaseSpace, sqlConnection))
                     {
-                        var sqlReader = sqlCommand.ExecuteReader();
+                        using (var sqlReader = sqlCommand.ExecuteReader())
                         if (sqlReader.HasRows && sqlReader.Read())
                         {
                             DbSize = sqlReader.GetString(1);
@@ -442,8 +441,7 @@ namespace ZALNERO.Atlas.UI
                         BackupLogs.Clear(); // Clear out back up logs data
                         using (var sqlCommand = new SqlCommand(sqlGetBackupInfo, sqlConnection))
                         {
-                            var sqlReader = sqlCommand.ExecuteReader();
-
+                            using (var sqlReader = sqlCommand.ExecuteReader())
                             if (sqlReader.HasRows)
                             {
                                 while (sqlReader.Read())
@@ -451,7 +449,7 @@ namespace ZALNERO.Atlas.UI
                                     BackupLogs.Add(new BackupLog
                                     {
                                         BackupSize = sqlReader.GetString(2),
-                                        BackupType = sqlReader.GetString(7),
+                                        BackupType = sqlReader.IsDBNull(7) ? null : sqlReader.GetString(7),
                                         CatalogName = sqlReader.GetString(0),
                                         PhysicalDeviceName = sqlReader.GetString(1),
                                         RecoveryModel = sqlReader.GetString(9),
@@ -466,7 +464,7 @@ namespace ZALNERO.Atlas.UI
 
                     using (var sqlCommand = new SqlCommand(sqlGetBackupPath, sqlConnection))
                     {
-                        var sqlReader = sqlCommand.ExecuteReader();
+                        using (var sqlReader = sqlCommand.ExecuteReader())
                         if (sqlReader.HasRows)
                         {
                             while (sqlReader.Read())
@@ -478,8 +476,7 @@ namespace ZALNERO.Atlas.UI
 
                     using (var sqlCommand = new SqlCommand(sqlValidateDatabase, sqlConnection))
                     {
-                        var sqlReader = sqlCommand.ExecuteReader();
-
+                        using (var sqlReader = sqlCommand.ExecuteReader())
                         if (sqlReader.HasRows)
                         {
                             if (sqlReader.Read())

@@ -57,7 +57,7 @@ namespace ZALNERO.Atlas.UI
 
       /// <summary>
       /// Kept as text so an empty or partly typed entry can exist; null and empty mean no hour yet,
-      /// and any other text is parsed with int.Parse wherever it is used.
+      /// and any other text is parsed wherever it is used.
       /// </summary>
       private string SelectedHour
       {
@@ -145,11 +145,10 @@ namespace ZALNERO.Atlas.UI
             // The date part is set first; its change callback copies year, month and day back and
             // skips the write because they already match.
             SelectedDate = SelectedDateTime.Value.Modify(hour : 0, minute : 0, second : 0);
-            // In 24-hour mode the hour is padded, e.g. 7 becomes "07"; in 12-hour mode the raw 0
-            // to 23 hour is passed, and the hour coerce callback returns the current SelectedHour
-            // in place of any value above 11, e.g. 15.
+            // In 24-hour mode the hour is padded, e.g. 7 becomes "07"; in 12-hour mode the hour
+            // of its period is passed, e.g. 15 becomes 3, and SelectedPeriod below shows PM.
             if (Is24H) SelectedHour = SelectedDateTime.Value.Hour.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0');
-            else SelectedHour = SelectedDateTime.Value.Hour.ToString(CultureInfo.InvariantCulture);
+            else SelectedHour = (SelectedDateTime.Value.Hour % 12).ToString(CultureInfo.InvariantCulture);
 
             // Minutes are always two digits, e.g. 5 becomes "05", which the minute coerce callback
             // accepts unchanged.
@@ -254,13 +253,14 @@ namespace ZALNERO.Atlas.UI
          //Modify time of selected date
          if (dateTimePicker.SelectedDateTime == null) dateTimePicker.SelectedDateTime = default(DateTime);
          // A null hour returned early above, so clearing the text leaves the stored hour
-         // unchanged. The parsed hour is applied as is, with no AM/PM offset; the toggle shifts by
-         // 12 separately.
-         var temp = dateTimePicker.SelectedDateTime.Value.Modify(hour: int.Parse(dateTimePicker.SelectedHour));
+         // unchanged. In 12-hour mode the parsed hour keeps the period of the stored time, e.g. 3
+         // in the afternoon is stored as 15; the toggle shifts by 12 separately.
+         var hour = int.Parse(dateTimePicker.SelectedHour) + (!dateTimePicker.Is24H && dateTimePicker.SelectedDateTime.Value.Hour > 11 ? 12 : 0);
+         var temp = dateTimePicker.SelectedDateTime.Value.Modify(hour: hour);
          // Comparing the rebuilt value first means a change that keeps the number, such as padding
          // "7" to "07", sets nothing.
          if (temp != dateTimePicker.SelectedDateTime)
-            dateTimePicker.SelectedDateTime = dateTimePicker.SelectedDateTime.Value.Modify(hour: int.Parse(dateTimePicker.SelectedHour));
+            dateTimePicker.SelectedDateTime = dateTimePicker.SelectedDateTime.Value.Modify(hour: hour);
       }
 
       /// <summary>
@@ -330,35 +330,38 @@ namespace ZALNERO.Atlas.UI
       [SuppressMessage("ReSharper", "UnusedParameter.Local")]
       private void HourTextBoxOnKeyDown(object sender, KeyEventArgs e)
       {
+         // An empty hour steps from 0.
+         int.TryParse(SelectedHour, out var selectedHour);
          if (e.Key == Key.Up)
          {
             // Up wraps at the clock's range: 23 goes to 0 on a 24-hour clock and 11 goes to 0 on a
             // 12-hour clock. The result stays unpadded until focus leaves.
-            SelectedHour = ((int.Parse(SelectedHour) + 1) % (Is24H ? 24 : 12)).ToString(CultureInfo.InvariantCulture);
+            SelectedHour = ((selectedHour + 1) % (Is24H ? 24 : 12)).ToString(CultureInfo.InvariantCulture);
          }
 
          if (e.Key == Key.Down)
          {
             // Adding the range before the modulo keeps the result non-negative, so 0 steps down to
             // 23 or 11 rather than -1.
-            SelectedHour = ((int.Parse(SelectedHour) - 1 + (Is24H ? 24 : 12)) % (Is24H ? 24 : 12)).ToString(CultureInfo.InvariantCulture);
+            SelectedHour = ((selectedHour - 1 + (Is24H ? 24 : 12)) % (Is24H ? 24 : 12)).ToString(CultureInfo.InvariantCulture);
          }
       }
 
       [SuppressMessage("ReSharper", "UnusedParameter.Local")]
       private void MinuteTextBoxOnKeyDown(object sender, KeyEventArgs e)
       {
-
+         // An empty minute steps from 0.
+         int.TryParse(SelectedMinute, out var selectedMinute);
          if (e.Key == Key.Up)
          {
             // 59 wraps to 0.
-            SelectedMinute = ((int.Parse(SelectedMinute) + 1) % 60).ToString(CultureInfo.InvariantCulture);
+            SelectedMinute = ((selectedMinute + 1) % 60).ToString(CultureInfo.InvariantCulture);
          }
 
          if (e.Key == Key.Down)
          {
             // Adding 60 first makes 0 step down to 59 rather than -1.
-            SelectedMinute = ((int.Parse(SelectedMinute) - 1 + 60) % 60).ToString(CultureInfo.InvariantCulture);
+            SelectedMinute = ((selectedMinute - 1 + 60) % 60).ToString(CultureInfo.InvariantCulture);
          }
       }
 

@@ -1,8 +1,8 @@
 /*
  * Backs the lost-connection dialog. ShowDialog disables the main window and shows a Yes/No query
  * message, closing the main window when the result is Cancel. ExitCommand re-enables the window
- * and closes that same dialog. The dialog is kept in a field, so ExitCommand relies on ShowDialog
- * having run first with a main window present.
+ * and closes that same dialog. The dialog is kept in a field; without one (no main window when
+ * ShowDialog ran) ExitCommand has nothing to undo.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -113,7 +113,10 @@ namespace ZALNERO.Atlas.UI
       private void ExitCommandImplementation(object obj)
       {
          // Re-enables the main window before closing the stored dialog, undoing the lock set in
-         // ShowDialogCommandimplementation.
+         // ShowDialogCommandimplementation; with no dialog shown nothing was locked.
+         if (messageDialog == null)
+            return;
+
          Application.Current.MainWindow.IsEnabled = true;
 
          messageDialog.Close();

@@ -223,10 +223,9 @@ namespace ZALNERO.Atlas.UI
 				.FirstOrDefault();
 
 			if (addedDateChanged == null) return;
-			// If either bound is null, the lifted comparison is false, so any new date is treated
-			// as out of range.
-			if (addedDateChanged >= DatePickerDateStart
-				&& addedDateChanged <= DatePickerDateEnd) return;
+			// A null bound sets no limit on its side.
+			if ((DatePickerDateStart == null || addedDateChanged >= DatePickerDateStart)
+				&& (DatePickerDateEnd == null || addedDateChanged <= DatePickerDateEnd)) return;
 
 			var changedDatePicker = selectionChangedEventArgs.OriginalSource as DatePicker;
 
@@ -236,15 +235,16 @@ namespace ZALNERO.Atlas.UI
 				.Select(removedItem => removedItem)
 				.FirstOrDefault();
 
-			// The previous date is restored only if it is itself in range. A null previous date
-			// compares false on both sides and is restored, which clears the picker. With a range
+			// The previous date is restored only if it is itself in range; a null bound compares
+			// false, so it keeps no date out. A null previous date compares false on both sides and
+			// is restored, which clears the picker. With a range
 			// of day 10 to day 20 and a previous day 15, picking day 25 restores day 15; with a
 			// previous day 30, day 25 stays.
 			if (removedDateChanged < DatePickerDateStart
 				|| removedDateChanged > DatePickerDateEnd) return;
 
-			// With both bounds set, the restored value is in range or null, so the handler raised
-			// by this assignment returns early.
+			// The restored value is in range or null, so the handler raised by this assignment
+			// returns early.
 			changedDatePicker.SelectedDate = removedDateChanged;
 		}
 

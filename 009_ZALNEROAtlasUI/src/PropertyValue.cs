@@ -120,11 +120,11 @@ namespace ZALNERO.Atlas.UI
 				// validate against the stored value.
 				IsModified = true;
 
-				editedLogic.DataEditedInvoke(this, Name, value);
+				editedLogic?.DataEditedInvoke(this, Name, value);
 
 				OnPropertyChanged("Value");
 
-				editedLogic.Validate?.Invoke(this);
+				editedLogic?.Validate?.Invoke(this);
 			}
 		}
 
@@ -217,9 +217,9 @@ namespace ZALNERO.Atlas.UI
 			for (var i = 0; i < UserDefinedCategoryFieldList.Count; i++)
 			{
 				if (UserDefinedCategoryFieldList[i] != obj.ToString()) continue;
-				UserDefinedCategoryFieldList.RemoveAt(i);
+				UserDefinedCategoryFieldList.RemoveAt(i--);
 				IsModified = true;
-				editedLogic.DataEditedInvoke(this, Name, obj);
+				editedLogic?.DataEditedInvoke(this, Name, obj);
 			}
 		}
 
@@ -307,7 +307,7 @@ namespace ZALNERO.Atlas.UI
 				// Error as is.
 				if (columnName == "Value")
 				{
-					editedLogic.Validate.Invoke(this);
+					editedLogic?.Validate?.Invoke(this);
 				}
 
 				return Error;

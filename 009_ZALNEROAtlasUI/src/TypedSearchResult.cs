@@ -83,21 +83,21 @@ namespace ZALNERO.Atlas.UI
 
             var query = CreateAndApplyQuery(currentContext, text, queryable, adapter, defaultSearchFields);
 
-            // The count runs on the full filtered query, before Skip and Take, so callers can page
-            // and can judge whether the search is specific enough.
-            var count = query.Count();
-
-            if (ShouldNarrowDownTheSearchInternal(text, count))
-            {
-                // No rows are returned but the true count is, e.g. 37 matches gives an empty list
-                // with size 37.
-                return new TypedSearchResult<T>(Enumerable.Empty<T>(), count, true);
-            }
-
             try
             {
-                // The constructor's ToList runs the query here, so errors from executing it land
-                // in this catch.
+                // The count runs on the full filtered query, before Skip and Take, so callers can
+                // page and can judge whether the search is specific enough.
+                var count = query.Count();
+
+                if (ShouldNarrowDownTheSearchInternal(text, count))
+                {
+                    // No rows are returned but the true count is, e.g. 37 matches gives an empty
+                    // list with size 37.
+                    return new TypedSearchResult<T>(Enumerable.Empty<T>(), count, true);
+                }
+
+                // The count and the constructor's ToList run the query here, so errors from
+                // executing it land in this catch.
                 return new TypedSearchResult<T>(query.Skip(skip).Take(take), count);
             }
             catch (Exception e) // Shortly: Syntax error, whatever..
@@ -162,12 +162,12 @@ namespace ZALNERO.Atlas.UI
                 criteriaList[i].Text = genderconverter.ConvertBack(criteriaList[i].Text, null, null, null)?.ToString() ?? "100";
             }
             // With auto suggestion on, a patient search with no criteria matches nothing instead
-            // of everything.
+            // of everything, so there is nothing to filter or order by the context.
             if (PatientSearch
                 && SearchPolicies.AutoSuggestion > 0 // I.e. auto suggestion is set to true
                     && !criteriaList.Any())
             {
-                query = Enumerable.Empty<T>().AsQueryable();
+                return Enumerable.Empty<T>().AsQueryable();
             }
             else
             {
@@ -215,9 +215,8 @@ namespace ZALNERO.Atlas.UI
                     query = isFirst
                         ? OrderBy(query, pair.Item1, pair.Item2)
                         : ThenBy(query, pair.Item1, pair.Item2);
+                    isFirst = false;
                 }
-
-                isFirst = false;
             }
 
             return query;

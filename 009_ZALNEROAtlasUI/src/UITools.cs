@@ -25,7 +25,7 @@ namespace ZALNERO.Atlas.UI
 
         public static string PropertyNameToLabelString(string propertyName, Type baseObjectType, bool addIsRequiredIndicator, bool isRequired)
         {
-            return PropertyNameToLabelString(propertyName, baseObjectType, addIsRequiredIndicator, isRequired, isRequired);
+            return PropertyNameToLabelString(propertyName, baseObjectType, addIsRequiredIndicator, isRequired, false);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace ZALNERO.Atlas.UI
         /// </summary>
         public static string PatientLocalizedFieldStrings(string s)
         {
-            var localizedFields = Settings.Default.PatientObjectFields.Split(',');
+            var localizedFields = new List<string>(ConvertUserDefinedFields(PatientPropertiesAsLabels())).ToArray();
             var defaultFields = new List<string>(Settings.Default.PatientObjectFields.Split(','));
             if (localizedFields.Length != defaultFields.Count && System.Diagnostics.Debugger.IsAttached)
             {
@@ -313,8 +313,8 @@ namespace ZALNERO.Atlas.UI
             var userdefined = UserDefinedFieldsSingleton.Instance.UserDefinedList;
             if (userdefined == null)
             {
-                // With no user-defined list an empty list comes back instead of the labels.
-                return new List<string>();
+                // With no user-defined list the labels come back unchanged.
+                return objectFields;
             }
 
             // A null or empty setting splits into one empty entry.
@@ -399,7 +399,7 @@ namespace ZALNERO.Atlas.UI
             {
                 return;
             }
-            var value = settingsHelper.Exists(settingName, settingScope) ? settingsHelper.GetSetting<T>(settingName, settingScope) : defaultValue;
+            var value = settingsHelper != null && settingsHelper.Exists(settingName, settingScope) ? settingsHelper.GetSetting<T>(settingName, settingScope) : defaultValue;
             // The value is set before the handler is attached, so loading doesn't write it
             // straight back to the settings.
             baseObjectProperty.SetValue(baseObject, value, null);
@@ -410,7 +410,7 @@ namespace ZALNERO.Atlas.UI
             {
                 if (args.PropertyName == propertyName)
                 {
-                    settingsHelper.SetSetting(baseObject, settingName, settingScope, baseObjectProperty.GetValue(baseObject, null));
+                    settingsHelper?.SetSetting(baseObject, settingName, settingScope, baseObjectProperty.GetValue(baseObject, null));
                 }
             };
         }

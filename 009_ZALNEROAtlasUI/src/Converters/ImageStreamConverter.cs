@@ -129,6 +129,8 @@ namespace ZALNERO.Atlas.UI.Converters
             // Expects a BitmapImage whose StreamSource is set. The array is sized to the stream's
             // full length.
             var stream = ((BitmapImage)value).StreamSource;
+            // Decoding left the stream at its end.
+            stream.Seek(0, SeekOrigin.Begin);
 
             var length = stream.Length;
 

@@ -57,7 +57,8 @@ namespace ZALNERO.Atlas.UI.Converters
             switch (count)
             {
                 case 0:
-                    break;
+                    // No item gets a share of the height.
+                    return Binding.DoNothing;
                 case 1:
                     mainViewHeight -= borderHeight;
                     break;

@@ -140,7 +140,7 @@ namespace ZALNERO.Atlas.UI.SearchBox
         {
             Initialize();
             // The image reference is cleared and the files are deleted in their own save before
-            // the patient is deleted in a second save.
+            // the patient is deleted in a second save; a failed save stops the deletion.
             if(patient.Files != null)
             {
                 patient.ImageId = null;
@@ -148,11 +148,18 @@ namespace ZALNERO.Atlas.UI.SearchBox
 
                 Adapter.Entities.DeleteObject(patient.Files);
                 Adapter.Entities.UpdateObject(patient.Files);
-                Adapter.Entities.TrySaveChanges(ExceptionHandler.HandleException);
+                if (!Adapter.Entities.TrySaveChanges(ExceptionHandler.HandleException))
+                {
+                    return;
+                }
             }
             Adapter.Entities.DeleteObject(patient);
             Adapter.Entities.UpdateObject(patient);
-            Adapter.Entities.TrySaveChanges(ExceptionHandler.HandleException);
+            // A failed save deletes nothing, so nothing is recorded as deleted.
+            if (!Adapter.Entities.TrySaveChanges(ExceptionHandler.HandleException))
+            {
+                return;
+            }
             // The audit entry records name, birth date and Pid, because the row itself is gone
             // after the save.
             QueryExtensions.TryRepeat(() => dbLog.Info(Crud.Delete, Atlas.Interface.PermissionObject.Patient, patient.Id,

@@ -193,14 +193,20 @@ namespace ZALNERO.Atlas.UI.SearchBox
            new PropertyMetadata(null, OnFieldSourcesChanged));
 
         /// <summary>
-        /// Only a non-empty collection rebuilds the selected fields. Assigning null or an empty
-        /// collection leaves SelectedFieldsSource and the column subscriptions as they were.
+        /// Only a non-empty collection rebuilds the selected fields, and the columns of the one it
+        /// replaces are no longer followed. Assigning null or an empty collection leaves
+        /// SelectedFieldsSource and the column subscriptions as they were.
         /// </summary>
         private static void OnFieldSourcesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var instance = d as SearchBoxUserControl;
             if (instance.SearchableFieldsSource != null && instance.SearchableFieldsSource.Count != 0)
             {
+                foreach (var column in (e.OldValue as TruelyObservableCollection<Column>).OrEmptyIfNull())
+                {
+                    column.PropertyChanged -= instance.FieldOnPropertyChanged;
+                }
+
                 instance.InitializeSearchView();
             }
         }
@@ -653,11 +659,11 @@ namespace ZALNERO.Atlas.UI.SearchBox
 
             if (string.IsNullOrEmpty(this.SearchText))
             {
-                tooltip.Content = string.Format(AtlasUI.Localization.Resources.SearchBoxUserControl_InfoFormat_SearchBoxUserControlDefaultSearch + currentSearch, 
+                tooltip.Content = string.Format(AtlasUI.Localization.Resources.SearchBoxUserControl_InfoFormat_SearchBoxUserControlDefaultSearch, 
                     UITools.PropertyNameToLabelString("FirstName", typeof(Patient)), 
                     UITools.PropertyNameToLabelString("LastName", typeof(Patient)),
                     UITools.PropertyNameToLabelString("BirthDate", typeof(Patient)) + " - yyyyMMddhhmmss", 
-                    UITools.PropertyNameToLabelString("Pid", typeof(Patient)));
+                    UITools.PropertyNameToLabelString("Pid", typeof(Patient))) + currentSearch;
             }
             else
             {

@@ -163,8 +163,9 @@ namespace ZALNERO.Atlas.UI.SearchBox
 			}
 			searchCounter.Add();
 			List<T> list = (doReload ? new List<T>() : HelperMethods.OrEmptyIfNull(searchResult).ToList());
-			// The number of results already held becomes the skip offset for the next page.
-			int count = list.Count;
+			// The number of results already held becomes the skip offset for the next page; the
+			// selected patient inserted at the top is no result of the search.
+			int count = list.Count - (!doReload && selectedPatientAddedToSearchResults ? 1 : 0);
 			int takeCount = takeCounter.GetTakeCount();
 			TypedSearchResult<T> typedSearchResult = TypedSearchResult<T>.Create(context, searchString, Queryable, Adapter, count, takeCount);
 			list.AddRange(typedSearchResult.Results);

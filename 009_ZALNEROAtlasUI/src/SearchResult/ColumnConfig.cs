@@ -19,6 +19,8 @@ namespace ZALNERO.Atlas.UI.SearchResult
     {
         private ViewMode viewMode;
 
+        private TruelyObservableCollection<Column> columns;
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         public ViewMode ViewMode
@@ -33,18 +35,28 @@ namespace ZALNERO.Atlas.UI.SearchResult
         }
 
 
-        public TruelyObservableCollection<Column> Columns { get; set; }
+        /// <summary>
+        /// The changes of the collection held here are forwarded, of a replaced one no longer.
+        /// </summary>
+        public TruelyObservableCollection<Column> Columns
+        {
+            get => columns;
+            set
+            {
+                if (columns != null) columns.PropertyChanged -= OnColumnsPropertyChanged;
+                columns = value;
+                if (columns != null) columns.PropertyChanged += OnColumnsPropertyChanged;
+            }
+        }
 
         public ColumnConfig()
         {
             Columns = new TruelyObservableCollection<Column>();
+        }
 
-
-            // Only the collection created here is hooked up. A collection assigned later through
-            // the Columns setter is not forwarded.
-            Columns.PropertyChanged +=
-                (sender, args) => OnColumnPropertyChanged(sender, args.PropertyName);
-
+        private void OnColumnsPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            OnColumnPropertyChanged(sender, args.PropertyName);
         }
 
         /// <summary>
@@ -116,13 +128,13 @@ namespace ZALNERO.Atlas.UI.SearchResult
             // segment.
             var data = Columns.Aggregate("", (current, column) => 
                 current + column.DataField+"|" + column.SourceObjectType + "|" +  column.Width + "|" + column.IsVisible+"\n");
-            settingsHelper.SetSetting(this, settingName, settingScope, data);
+            settingsHelper?.SetSetting(this, settingName, settingScope, data);
         }
 
         public static ColumnConfig SyncronizeColumnConfigurationWithSettings<T>(ColumnConfig loadedConfig, ISettingsHelper settingsHelper, string settingName, SettingScope settingScope)
         {
-            // A missing setting is treated as an empty list.
-            string primaryProperties = (string)settingsHelper.GetSetting<string>(settingName, settingScope) ?? string.Empty;
+            // A missing setting, or no settings helper, is treated as an empty list.
+            string primaryProperties = (string)settingsHelper?.GetSetting<string>(settingName, settingScope) ?? string.Empty;
             return SyncronizeColumnConfigurationWithSettings<T>(loadedConfig, primaryProperties);
         }
 
@@ -143,7 +155,7 @@ namespace ZALNERO.Atlas.UI.SearchResult
 
             // filter them from the list
 
-            var plist = primaryProperties.Split(',').ToList();
+            var plist = primaryProperties.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
             // Names are matched exactly and case-sensitively. A saved column whose property is no
             // longer listed is dropped.

@@ -331,6 +331,12 @@ namespace ZALNERO.Atlas.UI.SearchResult
         /// </summary>
         private void QueryableOnResultsAdded(object sender, IEnumerable<T> results)
         {
+            // Items is bound to the view, so the page is added on the owning dispatcher.
+            if(!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => QueryableOnResultsAdded(sender, results)));
+                return;
+            }
             foreach(var result in results.OrEmptyIfNull())
             {
                 Items.Add(result);
@@ -346,7 +352,7 @@ namespace ZALNERO.Atlas.UI.SearchResult
             {
                 // Pages only while more rows exist and narrowing is not requested. For example,
                 // with 30 of 500 loaded and the view at its end, the next page is requested.
-                if(HasReachedScrollEnd && queryable.SearchResultSize > queryable.SearchResult.Count() && !queryable.ShouldNarrowDownTheSearch)
+                if(HasReachedScrollEnd && queryable.SearchResultSize > queryable.SearchResult.OrEmptyIfNull().Count() && !queryable.ShouldNarrowDownTheSearch)
                 {
                     queryable.LoadMoreEntries();
                     // Cleared so the same scroll position does not request another page until the
@@ -384,6 +390,8 @@ namespace ZALNERO.Atlas.UI.SearchResult
             cm.DataContext = this;
             cm.ItemsSource = ColumnConfiguration.Columns;
             cm.IsOpen = true;
+            // Removed first, so that opening the menu again does not add the handler twice.
+            ColumnConfiguration.Columns.PropertyChanged -= ColumnsOnPropertyChanged;
             ColumnConfiguration.Columns.PropertyChanged += ColumnsOnPropertyChanged;
         }
 
