@@ -114,9 +114,9 @@ namespace ZALNERO.Atlas.UI
         /// </summary>
         public static string PatientLocalizedFieldStrings(string s)
         {
-            var localizedFields = new List<string>(ConvertUserDefinedFields(PatientPropertiesAsLabels())).ToArray();
+            var localizedFields = ConvertUserDefinedFields(PatientPropertiesAsLabels());
             var defaultFields = new List<string>(Settings.Default.PatientObjectFields.Split(','));
-            if (localizedFields.Length != defaultFields.Count && System.Diagnostics.Debugger.IsAttached)
+            if (localizedFields.Count != defaultFields.Count && System.Diagnostics.Debugger.IsAttached)
             {
                 System.Diagnostics.Debugger.Break();
             }
