@@ -48,9 +48,9 @@ namespace ZALNERO.Atlas.Adapter
 
         private void AdapterOnDataChanged(object sender, IHaveChanged data)
         {
-            // Reloads only for changes whose PermissionObjectId shares a bit with this mask; other
-            // data changes keep the cached rights.
-            if ((data != null) && (data.PermissionObjectId & 20736) != 0)
+            // Reloads only for changes of permissions, security or examiners; other data changes
+            // keep the cached rights.
+            if ((data != null) && (data.PermissionObjectId & (int)(PermissionObject.Permission | PermissionObject.Security | PermissionObject.Examiner)) != 0)
                 LoadEntites();
         }
 
@@ -128,7 +128,7 @@ namespace ZALNERO.Atlas.Adapter
             }
             // Within one code the group rights are ORed; across codes they are ANDed, starting
             // from all four rights. For example, codes giving Read|Update and Read yield Read.
-            return (Crud)list.Select(g => g.Permissions).Aggregate((int)(Crud.Create | Crud.Read | Crud.Update | Crud.Delete), (current, c) => current & c.Aggregate(0, (current1, c1) => current1 | c1.Crud));
+            return (Crud)list.Select(g => g.Permissions).Aggregate((int)(Crud.Create | Crud.Read | Crud.Update | Crud.Delete), (rights, codeRights) => rights & codeRights.Aggregate(0, (anyRight, groupRight) => anyRight | groupRight.Crud));
         }
 
         public bool HasCreate(PermissionObject obj)
