@@ -118,12 +118,12 @@ namespace SELDAVEX.Common.UI
                                              new PropertyMetadata(Visibility.Visible));
             SelectedUnitProperty =
                  DependencyProperty.Register("SelectedUnit", typeof(int), typeof(TimePicker),
-                                             new PropertyMetadata(0, OnselectionCahnged));
+                                             new PropertyMetadata(0, OnSelectedUnitChanged));
             // Binds two-way by default. Coercion does not change the value; it only spreads its
             // hour, minute and second into the fields.
             DateTimeProperty =
                  DependencyProperty.Register("DateTime", typeof(DateTime), typeof(TimePicker),
-                                             new FrameworkPropertyMetadata(default(DateTime), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, new CoerceValueCallback(CoerceValueCallback)));
+                                             new FrameworkPropertyMetadata(default(DateTime), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, new CoerceValueCallback(CoerceDateTime)));
             DefaultStyleKeyProperty.OverrideMetadata(typeof(TimePicker),
                                                      new FrameworkPropertyMetadata(typeof(TimePicker)));
         }
@@ -137,7 +137,7 @@ namespace SELDAVEX.Common.UI
         /// Highlights the border of the selected unit. For 0 no branch runs, so the borders keep
         /// their previous colours.
         /// </summary>
-        private static void OnselectionCahnged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnSelectedUnitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is null)
             {
@@ -271,11 +271,10 @@ namespace SELDAVEX.Common.UI
             // Keeps the date part and replaces the time of day. For example, 07:15:00 with Minutes
             // set to 16 becomes 07:16:00. Assigning DateTime then coerces and re-sets the same
             // fields under the guard.
-            var newTime = timepicker.DateTime.Date + new TimeSpan(timepicker.Hour, timepicker.Minutes, timepicker.Seconds);
-            timepicker.DateTime = newTime;
+            timepicker.DateTime = timepicker.DateTime.Date + new TimeSpan(timepicker.Hour, timepicker.Minutes, timepicker.Seconds);
         }
 
-        private static object CoerceValueCallback(DependencyObject dependencyObject, object baseValue)
+        private static object CoerceDateTime(DependencyObject dependencyObject, object baseValue)
         {
             if (dependencyObject is null)
             {
