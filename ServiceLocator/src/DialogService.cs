@@ -36,10 +36,10 @@ namespace ZALNERO.Atlas.MVVM {
     public static Window GetOwner(string viewmodel) {
       // Matches the first key whose ToString ends with the given text, so a short suffix can match
       // several view models.
-      object ss = ViewModelToViewMapping.Keys.FirstOrDefault(k => k.ToString().EndsWith(viewmodel));
+      object key = ViewModelToViewMapping.Keys.FirstOrDefault(k => k.ToString().EndsWith(viewmodel));
       FrameworkElement frameworkElement = null;
-      if (ss != null) {
-        ViewModelToViewMapping.TryGetValue(ss, out frameworkElement);
+      if (key != null) {
+        ViewModelToViewMapping.TryGetValue(key, out frameworkElement);
       }
       if (frameworkElement is null) {
         // Unlike the object overload, this assumes a running application.

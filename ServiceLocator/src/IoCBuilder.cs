@@ -27,8 +27,8 @@ namespace ZALNERO.Atlas.MVVM {
       } catch (Exception ex) {
         // Load failures are swallowed; a debugger break only happens when one is attached.
         if (System.Diagnostics.Debugger.IsAttached) {
-          if (ex is ReflectionTypeLoadException cast) {
-            var loaderExceptions = cast.LoaderExceptions;
+          if (ex is ReflectionTypeLoadException typeLoadException) {
+            var loaderExceptions = typeLoadException.LoaderExceptions;
           }
           System.Diagnostics.Debugger.Break();
         }

@@ -25,17 +25,17 @@ namespace ZALNERO.Atlas.MVVM.Behaviors {
       if (IsLazy) {
         // A zero-interval timer at ApplicationIdle priority runs DoWireUp once, after loading work
         // settles; the tick handler stops it.
-        DispatcherTimer _dtimer = new DispatcherTimer(TimeSpan.Zero, DispatcherPriority.ApplicationIdle, OnDispatcherTimerTick, Application.Current.Dispatcher);
+        new DispatcherTimer(TimeSpan.Zero, DispatcherPriority.ApplicationIdle, OnDispatcherTimerTick, Application.Current.Dispatcher);
       } else {
         DoWireUp();
       }
     }
     #endregion
     private void OnDispatcherTimerTick(object dispatcherTimer, EventArgs eventArgs) {
-      if (!(dispatcherTimer is DispatcherTimer _dtimer)) {
+      if (!(dispatcherTimer is DispatcherTimer timer)) {
         return;
       }
-      _dtimer.Stop();
+      timer.Stop();
       DoWireUp();
     }
     private void DoWireUp() {
@@ -57,28 +57,28 @@ namespace ZALNERO.Atlas.MVVM.Behaviors {
         DialogService.RemoveMapping(viewModel);
         DialogService.AddMapping(viewModel, view);
       };
-      Window aView = view as Window;
-      if (aView is null) {
+      Window window = view as Window;
+      if (window is null) {
         return;
       }
-      if (aView.DataContext is ICloseable) {
-        (aView.DataContext as ICloseable).RequestClose += delegate (object o, bool? e) {
+      if (window.DataContext is ICloseable closeable) {
+        closeable.RequestClose += delegate (object o, bool? e) {
           // DialogResult may only be set on a window shown modally, so it is guarded here.
           if (ComponentDispatcher.IsThreadModal) {
-            aView.DialogResult = e;
+            window.DialogResult = e;
           }
-          aView.Close();
+          window.Close();
         };
       }
-      if (view.DataContext is IMinimizable) {
-        (view.DataContext as IMinimizable).RequestMinimize += delegate (object o, EventArgs e) {
-          aView.WindowState = WindowState.Minimized;
+      if (view.DataContext is IMinimizable minimizable) {
+        minimizable.RequestMinimize += delegate (object o, EventArgs e) {
+          window.WindowState = WindowState.Minimized;
         };
       }
-      if (view.DataContext is IMaximizable) {
-        (view.DataContext as IMaximizable).RequestMaximize += delegate (object o, EventArgs e) {
+      if (view.DataContext is IMaximizable maximizable) {
+        maximizable.RequestMaximize += delegate (object o, EventArgs e) {
           // Toggles between maximised and normal on each request.
-          aView.WindowState = aView.WindowState != WindowState.Maximized ? WindowState.Maximized : WindowState.Normal;
+          window.WindowState = window.WindowState != WindowState.Maximized ? WindowState.Maximized : WindowState.Normal;
         };
       }
     }
