@@ -68,7 +68,7 @@ namespace ZALNERO.Atlas.Tools
 
         public byte[] GetLegalKey(string currentKey)
         {
-            string sTemp;
+            string legalKey;
             if (mobjCryptoService.LegalKeySizes.Length > 0 || currentKey.Length * 8 < mobjCryptoService.LegalKeySizes[0].MinSize)
             {
                 int legalSize = mobjCryptoService.LegalKeySizes[0].MinSize;
@@ -85,7 +85,7 @@ namespace ZALNERO.Atlas.Tools
                         throw new InvalidDataException("Key to large, maximum: " + mobjCryptoService.LegalKeySizes[0].MaxSize + " bit.");
                     }
                 }
-                sTemp = currentKey.PadRight(legalSize / 8, ' ');
+                legalKey = currentKey.PadRight(legalSize / 8, ' ');
             }
             else
             {
@@ -94,11 +94,11 @@ namespace ZALNERO.Atlas.Tools
                     throw new InvalidDataException("Key too small, should be minimum : " + mobjCryptoService.LegalKeySizes[0].MinSize + " bit.");
                 }
 
-                sTemp = currentKey;
+                legalKey = currentKey;
             }
 
             // One byte a character, as the sizes above count eight bits a character.
-            return Encoding.ASCII.GetBytes(sTemp);
+            return Encoding.ASCII.GetBytes(legalKey);
         }
 
         public string Encrypt(string source)
@@ -114,8 +114,7 @@ namespace ZALNERO.Atlas.Tools
             }
 
             byte[] byIn = encodingUsed.GetBytes(source);
-            byte[] byOut;
-            byOut = Encrypt(byIn);
+            byte[] byOut = Encrypt(byIn);
 
             // return the resulting string from the encrypton
             return System.Convert.ToBase64String(byOut, 0, byOut.Length);
@@ -153,12 +152,12 @@ namespace ZALNERO.Atlas.Tools
             cs.FlushFinalBlock();
 
             byte[] value = outFs.GetBuffer();
-            var i = (int)outFs.Length;
-            var strOut = new byte[i];
-            System.Buffer.BlockCopy(value, 0, strOut, 0, i);
+            var length = (int)outFs.Length;
+            var bytesOut = new byte[length];
+            System.Buffer.BlockCopy(value, 0, bytesOut, 0, length);
             cs.Dispose();
             transform.Dispose();
-            return strOut;
+            return bytesOut;
         }
 
         public string Decrypt(string source)
@@ -214,9 +213,7 @@ namespace ZALNERO.Atlas.Tools
 
             foreach (byte t in result)
             {
-                var sTemp = t.ToString("x2");
-
-                strB.Append(sTemp);
+                strB.Append(t.ToString("x2"));
             }
 
             return strB.ToString();

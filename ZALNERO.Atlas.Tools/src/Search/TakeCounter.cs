@@ -9,7 +9,7 @@ namespace ZALNERO.Atlas.Tools.Search
 {
     public class TakeCounter
     {
-        private readonly Stopwatch timer;
+        private readonly Stopwatch stopwatch;
         private int takeCount;
 
         private const int seedTakeCount = 10;
@@ -19,8 +19,8 @@ namespace ZALNERO.Atlas.Tools.Search
         public TakeCounter()
         {
             latency = System.TimeSpan.FromSeconds(0.5);
-            timer = new Stopwatch();
-            timer.Start();
+            stopwatch = new Stopwatch();
+            stopwatch.Start();
             takeCount = seedTakeCount;
         }
 
@@ -38,7 +38,7 @@ namespace ZALNERO.Atlas.Tools.Search
         /// </summary>
         public int GetTakeCount()
         {
-            if (timer.Elapsed > this.latency)
+            if (stopwatch.Elapsed > this.latency)
             {
                 this.takeCount = seedTakeCount;
             }
@@ -53,7 +53,7 @@ namespace ZALNERO.Atlas.Tools.Search
                 this.takeCount = maxTakeCount;    
             }
 
-            this.timer.Restart();
+            this.stopwatch.Restart();
 
             return this.takeCount;
         }

@@ -367,8 +367,8 @@ namespace ZALNERO.Atlas.Tools.Settings
             {
                 if(settingsMenuItem.BaseItem.Equals(item)) return settingsMenuItem;
 
-                var tmp = SettingsMenuItemFromViewNavigatorTreeItem(item, settingsMenuItem.SubItems);
-                if (tmp != null) return tmp;
+                var subItem = SettingsMenuItemFromViewNavigatorTreeItem(item, settingsMenuItem.SubItems);
+                if (subItem != null) return subItem;
             }
             return null;
         }
