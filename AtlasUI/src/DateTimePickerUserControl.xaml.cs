@@ -198,16 +198,16 @@ namespace ZALNERO.Atlas.UI
       {
          // A null date fails the is test, so it passes through uncoerced and then clears the value
          // in the change callback.
-         if (!(d is DateTimePickerUserControl) || !(basevalue is DateTime?)) return basevalue;
+         if (!(d is DateTimePickerUserControl dateTimePicker) || !(basevalue is DateTime?)) return basevalue;
 
          // Out-of-range dates are clamped rather than refused: with DisplayDateStart on 5 March, a
          // picked 1 March is stored as 5 March, and DisplayDateEnd caps later dates the same way.
          var selectedDate = (DateTime) basevalue;
 
          //Check if selected date is out of range
-         if (((DateTimePickerUserControl) d).DisplayDateStart.HasValue && (selectedDate < ((DateTimePickerUserControl) d).DisplayDateStart)) return ((DateTimePickerUserControl) d).DisplayDateStart;
+         if (dateTimePicker.DisplayDateStart.HasValue && (selectedDate < dateTimePicker.DisplayDateStart)) return dateTimePicker.DisplayDateStart;
 
-         if (((DateTimePickerUserControl) d).DisplayDateEnd.HasValue && (selectedDate > ((DateTimePickerUserControl) d).DisplayDateEnd)) return ((DateTimePickerUserControl) d).DisplayDateEnd;
+         if (dateTimePicker.DisplayDateEnd.HasValue && (selectedDate > dateTimePicker.DisplayDateEnd)) return dateTimePicker.DisplayDateEnd;
 
          //Else no coersion needed to change the selected date
          return basevalue;
@@ -256,11 +256,11 @@ namespace ZALNERO.Atlas.UI
          // unchanged. In 12-hour mode the parsed hour keeps the period of the stored time, e.g. 3
          // in the afternoon is stored as 15; the toggle shifts by 12 separately.
          var hour = int.Parse(dateTimePicker.SelectedHour) + (!dateTimePicker.Is24H && dateTimePicker.SelectedDateTime.Value.Hour > 11 ? 12 : 0);
-         var temp = dateTimePicker.SelectedDateTime.Value.Modify(hour: hour);
+         var newDateTime = dateTimePicker.SelectedDateTime.Value.Modify(hour: hour);
          // Comparing the rebuilt value first means a change that keeps the number, such as padding
          // "7" to "07", sets nothing.
-         if (temp != dateTimePicker.SelectedDateTime)
-            dateTimePicker.SelectedDateTime = dateTimePicker.SelectedDateTime.Value.Modify(hour: hour);
+         if (newDateTime != dateTimePicker.SelectedDateTime)
+            dateTimePicker.SelectedDateTime = newDateTime;
       }
 
       /// <summary>
@@ -280,9 +280,9 @@ namespace ZALNERO.Atlas.UI
          // Same pattern as the hour: a null minute returns early, otherwise the parsed minute is
          // applied, and the set is skipped when it equals the current value, e.g. after padding
          // "5" to "05".
-         var temp = dateTimePicker.SelectedDateTime.Value.Modify(minute: int.Parse(dateTimePicker.SelectedMinute));
-         if (temp != dateTimePicker.SelectedDateTime)
-            dateTimePicker.SelectedDateTime = dateTimePicker.SelectedDateTime.Value.Modify(minute: int.Parse(dateTimePicker.SelectedMinute));
+         var newDateTime = dateTimePicker.SelectedDateTime.Value.Modify(minute: int.Parse(dateTimePicker.SelectedMinute));
+         if (newDateTime != dateTimePicker.SelectedDateTime)
+            dateTimePicker.SelectedDateTime = newDateTime;
       }
 
       /// <summary>

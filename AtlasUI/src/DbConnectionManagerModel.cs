@@ -59,7 +59,7 @@ namespace ZALNERO.Atlas.UI
       {
          log = LogManager.GetLog();
          Message = AtlasUI.Localization.Resources.DbConnectionManagerModel_Info_DbConnectionLost;
-         ShowDialog = new DelegateCommand(ShowDialogCommandimplementation);
+         ShowDialog = new DelegateCommand(ShowDialogCommandImplementation);
          ExitCommand = new DelegateCommand(ExitCommandImplementation);
          log.Verbose(" Database Connection lost: Connection manager initiated.");
       }
@@ -67,7 +67,7 @@ namespace ZALNERO.Atlas.UI
       /// Controls reconnected UI life time and  Application termination.
       /// </summary>
       /// <param name="obj">Argument is unused</param>
-      private void ShowDialogCommandimplementation(object obj)
+      private void ShowDialogCommandImplementation(object obj)
       {
 
          // With no main window there is nothing to lock, so no dialog is shown and messageDialog
@@ -113,7 +113,7 @@ namespace ZALNERO.Atlas.UI
       private void ExitCommandImplementation(object obj)
       {
          // Re-enables the main window before closing the stored dialog, undoing the lock set in
-         // ShowDialogCommandimplementation; with no dialog shown nothing was locked.
+         // ShowDialogCommandImplementation; with no dialog shown nothing was locked.
          if (messageDialog == null)
             return;
 

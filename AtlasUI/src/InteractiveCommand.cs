@@ -67,15 +67,15 @@ namespace ZALNERO.Atlas.UI
 
             if (AssociatedObject != null)
             {
-                var methods = AssociatedObject.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
-                foreach (var method in methods)
+                var properties = AssociatedObject.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
+                foreach (var property in properties)
                 {
                     // The name match is ordinal, so case must agree. The loop keeps going after a
                     // hit, so the result is the value of the last matching property, or null when
                     // none matches.
-                    if (typeof(ICommand).IsAssignableFrom(method.PropertyType) && string.Equals(method.Name, CommandName, StringComparison.Ordinal))
+                    if (typeof(ICommand).IsAssignableFrom(property.PropertyType) && string.Equals(property.Name, CommandName, StringComparison.Ordinal))
                     {
-                        command = (ICommand)method.GetValue(AssociatedObject, null);
+                        command = (ICommand)property.GetValue(AssociatedObject, null);
                     }
                 }
 

@@ -17,7 +17,7 @@ namespace ZALNERO.Atlas.UI
 		/// Shared default for PatientDataLabelColor; every instance that does not set the property
 		/// gets this one brush.
 		/// </summary>
-		private static readonly SolidColorBrush MySolidColorBrush = new SolidColorBrush(SELDAVEX.Common.UI.Resources.SeldavexColors.White);
+		private static readonly SolidColorBrush DefaultLabelBrush = new SolidColorBrush(SELDAVEX.Common.UI.Resources.SeldavexColors.White);
 		#region Variables
 
 		/// <summary>
@@ -50,7 +50,7 @@ namespace ZALNERO.Atlas.UI
 
 		public static readonly DependencyProperty PatientDataLabelColorProperty =
 			DependencyProperty.Register("PatientDataLabelColor", typeof(SolidColorBrush), typeof(ObjectMetaDataUserControl),
-			new PropertyMetadata(MySolidColorBrush));
+			new PropertyMetadata(DefaultLabelBrush));
 
 		public DateTime? DatePickerDateStart
 		{
@@ -124,12 +124,12 @@ namespace ZALNERO.Atlas.UI
 		}
 
 		/// <summary>
-		/// Both collections share PropertyChangedCallback. Only replacing the collection triggers
+		/// Both collections share OnPropertyValuesChanged. Only replacing the collection triggers
 		/// it; adding items to the existing collection does not.
 		/// </summary>
 		public static readonly DependencyProperty PrimaryPropertyValuesProperty =
 			DependencyProperty.Register("PrimaryPropertyValues", typeof(ObservableCollection<PropertyValue>), typeof(ObjectMetaDataUserControl),
-			new PropertyMetadata(null, PropertyChangedCallback));
+			new PropertyMetadata(null, OnPropertyValuesChanged));
 
 		public ObservableCollection<PropertyValue> SecondaryPropertyValues
 		{
@@ -139,7 +139,7 @@ namespace ZALNERO.Atlas.UI
 
 		public static readonly DependencyProperty SecondaryPropertyValuesProperty =
 			DependencyProperty.Register("SecondaryPropertyValues", typeof(ObservableCollection<PropertyValue>), typeof(ObjectMetaDataUserControl),
-			new PropertyMetadata(null, PropertyChangedCallback));
+			new PropertyMetadata(null, OnPropertyValuesChanged));
 
 		public bool ShowBirthTime
 		{
@@ -317,7 +317,7 @@ namespace ZALNERO.Atlas.UI
 		/// <summary>
 		/// Callback changed event for PrimaryPropertyValuesProperty and SecondaryPropertyValuesProperty.
 		/// </summary>
-		private static void PropertyChangedCallback(DependencyObject d,
+		private static void OnPropertyValuesChanged(DependencyObject d,
 			DependencyPropertyChangedEventArgs arg)
 		{
 			// Check that we have obtained propertyValues collection passed by DP.

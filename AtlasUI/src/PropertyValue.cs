@@ -100,9 +100,9 @@ namespace ZALNERO.Atlas.UI
 				}
 				else if (propertyInfo.PropertyType == typeof(int) || propertyInfo.PropertyType == typeof(int?))
 				{
-					if (value is int nullableInt)
+					if (value is int intValue)
 					{
-						propertyInfo.SetValue(baseObject, nullableInt, null);
+						propertyInfo.SetValue(baseObject, intValue, null);
 					}
 					else if (int.TryParse(value as string, out var val))
 					{

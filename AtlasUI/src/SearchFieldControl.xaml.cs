@@ -55,12 +55,11 @@ namespace ZALNERO.Atlas.UI
             ToSelectedDate = null;
         }
 
-        private void RaiseRoutedEvent(RoutedEvent Event)
+        private void RaiseRoutedEvent(RoutedEvent routedEvent)
         {
             // The event starts at this control and bubbles upward, so one ancestor can handle it
             // for all rows.
-            var fieldTextChangedEventArgs = new RoutedEventArgs(Event);
-            RaiseEvent(fieldTextChangedEventArgs);
+            RaiseEvent(new RoutedEventArgs(routedEvent));
         }
 
         public string SearchText

@@ -155,7 +155,7 @@ namespace ZALNERO.Atlas.UI.Converters
                 {
                     displayMemberBinding.Converter = new ImageStreamConverter();
 
-                    var itemsDataTemplateTest = new DataTemplate
+                    var imageTemplate = new DataTemplate
                     {
                         DataType = typeof(BitmapImage)
                     };
@@ -163,28 +163,25 @@ namespace ZALNERO.Atlas.UI.Converters
                     imageFactory.SetBinding(Image.SourceProperty, displayMemberBinding);
                     imageFactory.SetValue(Image.WidthProperty, 30.0D);
                     imageFactory.SetValue(Image.HeightProperty, 30.0D);
-                    itemsDataTemplateTest.VisualTree = imageFactory;
+                    imageTemplate.VisualTree = imageFactory;
 
                     gvc.DisplayMemberBinding = null;
                     gvc.Width = 40;
-                    gvc.CellTemplate = itemsDataTemplateTest;
+                    gvc.CellTemplate = imageTemplate;
                 }
 
                 // This binding replaces any local width set above, so the column shows the
                 // configured Width.
                 BindingOperations.SetBinding(gvc, GridViewColumn.WidthProperty, widthBinding);
 
-                // Captures this iteration's entry for the double-click handler.
-                var column1 = column;
-
                 // Double-clicking a header writes the column's rendered width back into its
                 // configuration entry.
-                gridViewColumnHeader.MouseDoubleClick += (c, d) => { column1.Width = gvc.ActualWidth; };
+                gridViewColumnHeader.MouseDoubleClick += (c, d) => { column.Width = gvc.ActualWidth; };
 
                 ((INotifyPropertyChanged)gvc).PropertyChanged += (sender, e) =>
                 {
-                    var column1AsGridViewColumn = sender as GridViewColumn;
-                    var columnHeader = column1AsGridViewColumn?.Header as GridViewColumnHeader;
+                    var gridViewColumn = sender as GridViewColumn;
+                    var columnHeader = gridViewColumn?.Header as GridViewColumnHeader;
                     if (columnHeader == null)
                     {
                         return;

@@ -68,13 +68,13 @@ namespace ZALNERO.Atlas.UI.Converters
                 var specialHeaderAvatarImage = new BitmapImage();
                 specialHeaderAvatarImage.BeginInit();
 
-                var memoryStream1 = new MemoryStream();
+                var memoryStream = new MemoryStream();
                 // Saved as BMP and rewound to the start, since BitmapImage reads from the stream's
                 // current position.
-                drawingAvatarImage.Save(memoryStream1, System.Drawing.Imaging.ImageFormat.Bmp);
-                memoryStream1.Seek(0, SeekOrigin.Begin);
-                specialHeaderAvatarImage.StreamSource = memoryStream1;
-                memoryStream1.Flush();
+                drawingAvatarImage.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                memoryStream.Seek(0, SeekOrigin.Begin);
+                specialHeaderAvatarImage.StreamSource = memoryStream;
+                memoryStream.Flush();
 
                 specialHeaderAvatarImage.EndInit();
 

@@ -16,8 +16,7 @@ namespace ZALNERO.Atlas.UI.SearchBox
         public int GetPatientsCount()
         {
             // Sends a count request to the service on every call; the result is not cached.
-            int count = adapter.Entities.Patient.Count();
-            return count;
+            return adapter.Entities.Patient.Count();
         }
     }
 }

@@ -85,8 +85,8 @@ namespace ZALNERO.Atlas.UI.SearchBox
 
         private void AdapterOnDataChanged(object sender, IHaveChanged data)
         {
-            // Reloads only for changes to the current user's permissions on object id 256.
-            if(data.UserId == Adapter.CurrentUser.Id && data.PermissionObjectId == 256)
+            // Reloads only for changes to the current user's permissions.
+            if(data.UserId == Adapter.CurrentUser.Id && data.PermissionObjectId == (int)Atlas.Interface.PermissionObject.Permission)
             {
                 ReloadPermissions();
             }

@@ -89,11 +89,9 @@ namespace ZALNERO.Atlas.UI.SearchBox
 
 		private void DoSearch(IContext context, string searchString)
 		{
-			Guid? id = context?.Id;
-			Guid? id2 = SearchContext?.Id;
 			// Reload when the context id changed (including one side null) or the search string
 			// changed. Otherwise the next page is appended to the current results.
-			bool doReload = ((id.HasValue != id2.HasValue) ? true : (id.HasValue ? (id.GetValueOrDefault() != id2.GetValueOrDefault()) : false)) || searchString != LastSearchString;
+			bool doReload = context?.Id != SearchContext?.Id || searchString != LastSearchString;
 			SearchLogic(context, searchString, doReload);
 		}
 
@@ -103,15 +101,13 @@ namespace ZALNERO.Atlas.UI.SearchBox
 			{
 				return;
 			}
-			switch (SearchResult)
+			if (SearchResult is List<Patient> list)
 			{
-			case List<Patient> list:
 				// The selected patient is only ever inserted at index 0, so removing that index
 				// undoes the insertion.
 				list.RemoveAt(0);
 				OnPropertyChanged("SearchResult");
 				selectedPatientAddedToSearchResults = false;
-				break;
 			}
 		}
 
@@ -139,18 +135,14 @@ namespace ZALNERO.Atlas.UI.SearchBox
 			{
 				return;
 			}
-			switch (list)
-			{
-			case List<Patient> list2:
+			if (list is List<Patient> patients)
 			{
 				Patient currentPatient = Adapter.CurrentPatient;
-				if (currentPatient != null && !list2.Contains(currentPatient))
+				if (currentPatient != null && !patients.Contains(currentPatient))
 				{
-					list2.Insert(0, currentPatient);
+					patients.Insert(0, currentPatient);
 					selectedPatientAddedToSearchResults = true;
 				}
-				break;
-			}
 			}
 		}
 

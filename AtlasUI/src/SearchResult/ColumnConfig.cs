@@ -71,14 +71,14 @@ namespace ZALNERO.Atlas.UI.SearchResult
             var columnConfig = new ColumnConfig();
             if (settingsHelper != null && settingsHelper.Exists(settingName, settingScope))
             {
-                var json = (string) settingsHelper.GetSetting<string>(settingName, settingScope);
-                if (!string.IsNullOrEmpty(json))
+                var savedColumns = settingsHelper.GetSetting<string>(settingName, settingScope);
+                if (!string.IsNullOrEmpty(savedColumns))
                 {
                     columnConfig = new ColumnConfig();
                     // Each line is "DataField|SourceObjectType|Width|IsVisible", as written by
                     // SaveToSettings. The stored type field is ignored and typeof(T) is used
                     // instead.
-                    var  columnsArray = json.Split('\n');
+                    var  columnsArray = savedColumns.Split('\n');
                     foreach (var columnData in columnsArray)
                     {
                         if (!string.IsNullOrEmpty(columnData))
@@ -134,7 +134,7 @@ namespace ZALNERO.Atlas.UI.SearchResult
         public static ColumnConfig SyncronizeColumnConfigurationWithSettings<T>(ColumnConfig loadedConfig, ISettingsHelper settingsHelper, string settingName, SettingScope settingScope)
         {
             // A missing setting, or no settings helper, is treated as an empty list.
-            string primaryProperties = (string)settingsHelper?.GetSetting<string>(settingName, settingScope) ?? string.Empty;
+            string primaryProperties = settingsHelper?.GetSetting<string>(settingName, settingScope) ?? string.Empty;
             return SyncronizeColumnConfigurationWithSettings<T>(loadedConfig, primaryProperties);
         }
 
@@ -175,7 +175,7 @@ namespace ZALNERO.Atlas.UI.SearchResult
                 // visible at 150.
                 var newColumn = new Column(typeof(T), newPropertyName)
                 {
-                    Width = propertyNamesThatAreNotVisibleByDefault.Contains(newPropertyName) ? 0 : 150,
+                    Width = propertyNamesThatAreNotVisibleByDefault.Contains(newPropertyName) ? 0 : Column.DefaultWidth,
                     IsVisible = !propertyNamesThatAreNotVisibleByDefault.Contains(newPropertyName)
                 };
                 loadedConfigCopy.Columns.Add(newColumn);
@@ -212,7 +212,7 @@ namespace ZALNERO.Atlas.UI.SearchResult
                             }
                             // Hiding forces width 0, and showing a zero-width column restores the
                             // 150 default. Both paths return before saving.
-                            if (c.IsVisible && Math.Abs(c.Width) <= 0) { c.Width = 150; return; }
+                            if (c.IsVisible && Math.Abs(c.Width) <= 0) { c.Width = Column.DefaultWidth; return; }
                         }
                         columnConfig.SaveToSettings(settingsHelper, settingName, settingScope);
                     }

@@ -382,14 +382,14 @@ namespace ZALNERO.Atlas.UI.SearchResult
 
         private void ContextMenuCommandImplementation(object obj)
         {
-            var cm = obj as ContextMenu;
-            if(cm == null)
+            var contextMenu = obj as ContextMenu;
+            if(contextMenu == null)
             {
                 return;
             }
-            cm.DataContext = this;
-            cm.ItemsSource = ColumnConfiguration.Columns;
-            cm.IsOpen = true;
+            contextMenu.DataContext = this;
+            contextMenu.ItemsSource = ColumnConfiguration.Columns;
+            contextMenu.IsOpen = true;
             // Removed first, so that opening the menu again does not add the handler twice.
             ColumnConfiguration.Columns.PropertyChanged -= ColumnsOnPropertyChanged;
             ColumnConfiguration.Columns.PropertyChanged += ColumnsOnPropertyChanged;
@@ -399,7 +399,7 @@ namespace ZALNERO.Atlas.UI.SearchResult
         {
             // Keeps at least one column visible: if this change hid the last one, the column that
             // changed is shown again.
-            if(ColumnConfiguration.Columns.Count(column1 => column1.IsVisible) < 1)
+            if(ColumnConfiguration.Columns.Count(c => c.IsVisible) < 1)
             {
                 var column = sender as Column;
                 if(column != null)
@@ -506,13 +506,13 @@ namespace ZALNERO.Atlas.UI.SearchResult
         private static void PropertyChangedCallbackSelectedItems(
             DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var uc = d as ListViewUserControlViewModel<T>;
+            var viewModel = d as ListViewUserControlViewModel<T>;
             // Selection changes caused by rebuilding Items are not forwarded to Owner.
-            if (uc != null && uc.isListSourceUpdating)
+            if (viewModel != null && viewModel.isListSourceUpdating)
             {
                 return;
             }
-            uc?.Owner.PropertyChangedCallbackSelectedItems(e.OldValue as ObservableCollection<object>, e.NewValue as ObservableCollection<object>);
+            viewModel?.Owner.PropertyChangedCallbackSelectedItems(e.OldValue as ObservableCollection<object>, e.NewValue as ObservableCollection<object>);
 
         }
 
