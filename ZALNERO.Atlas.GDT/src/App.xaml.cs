@@ -63,7 +63,7 @@ namespace ZALNERO.Atlas.GDT
             var watcher = new FileSystemWatcherFactory().Create(settingsModel.ImportDirectory);
             fileHandler = new FileHandler(watcher);
             var processor = new GdtProcessor(adapter, hostModel, settingsModel, historyModel, ConfirmImport, Notify);
-            fileHandler.GdpFileFound += processor.OnGdtFileFound;
+            fileHandler.GdtFileFound += processor.OnGdtFileFound;
 
             IoCBuilder.RegisterInstance<IAtlasAdapter>(adapter);
             IoCBuilder.RegisterInstance<ISettingsHelper>(settingsHelper);

@@ -8,7 +8,7 @@ using ZALNERO.Atlas.Log;
 namespace ZALNERO.Atlas.GDT.Logic
 {
     /// <summary>
-    /// Turns new files in the watched folder, and files picked by hand, into one GdpFileFound
+    /// Turns new files in the watched folder, and files picked by hand, into one GdtFileFound
     /// event.
     /// </summary>
     public class FileHandler : IDisposable
@@ -38,7 +38,7 @@ namespace ZALNERO.Atlas.GDT.Logic
             fileSystemWatcher.Dispose();
         }
 
-        public event EventHandler<FileInfo> GdpFileFound;
+        public event EventHandler<FileInfo> GdtFileFound;
 
         /// <summary>
         /// Goes through the same event as a watched file, so both paths are handled by one
@@ -47,18 +47,18 @@ namespace ZALNERO.Atlas.GDT.Logic
         public void ManualImport(string filePath)
         {
             var fileInfo = new FileInfo(filePath);
-            if (GdpFileFound != null)
+            if (GdtFileFound != null)
             {
-                dispatcher.Invoke(GdpFileFound, DispatcherPriority.Normal, this, fileInfo);
+                dispatcher.Invoke(GdtFileFound, DispatcherPriority.Normal, this, fileInfo);
             }
         }
 
         private void WatcherOnCreated(object sender, FileSystemEventArgs fileSystemEventArgs)
         {
             var fileInfo = new FileInfo(fileSystemEventArgs.FullPath);
-            if (GdpFileFound != null)
+            if (GdtFileFound != null)
             {
-                dispatcher.Invoke(GdpFileFound, DispatcherPriority.Normal, this, fileInfo);
+                dispatcher.Invoke(GdtFileFound, DispatcherPriority.Normal, this, fileInfo);
             }
         }
     }

@@ -44,7 +44,7 @@ namespace ZALNERO.Atlas.GDT.Logic
 
         public Action<string, string> Notify { get; set; }
 
-        /// <summary>The handler of FileHandler.GdpFileFound.</summary>
+        /// <summary>The handler of FileHandler.GdtFileFound.</summary>
         public void OnGdtFileFound(object sender, FileInfo fileInfo)
         {
             Process(new GdtFileService(fileInfo));

@@ -44,7 +44,7 @@ namespace ZALNERO.Atlas.GDT.Logic
         /// </summary>
         public static string ToZeroPaddedString(this int value, int length)
         {
-            return Convert.ToString(value, CultureInfo.InvariantCulture).PadLeft(length, char.Parse("0"));
+            return Convert.ToString(value, CultureInfo.InvariantCulture).PadLeft(length, '0');
         }
 
         public static string ToGdtDate(this DateTime dt)

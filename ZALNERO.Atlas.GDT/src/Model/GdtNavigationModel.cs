@@ -25,7 +25,7 @@ namespace ZALNERO.Atlas.GDT.Model
         private void InitializeNavigation()
         {
             // The root has no parent and starts with an empty content list.
-            var root = new ViewNavigatorTreeNode((IViewNavigatorTreeItem)null)
+            var root = new ViewNavigatorTreeNode(null)
             {
                 Name = Resources.GdtNavigationModel_InfoHeader_GDTsettings,
                 ContentItems = new ObservableCollection<IContentItem>(),

@@ -99,8 +99,7 @@ namespace ZALNERO.Atlas.GDT.ViewModel
                     // configuration is backed up, on every non-null change.
                     Resources.Culture = selectedCulture;
                     this.settingsHelper.SetSetting(this, "SelectedCulture", SettingScope.Application, selectedCulture.Name);
-                    var settingsValidator = new SettingsValidator();
-                    settingsValidator.BackupAppConfig();
+                    new SettingsValidator().BackupAppConfig();
                 }
                     
             };
